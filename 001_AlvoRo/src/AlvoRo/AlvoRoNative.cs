@@ -1,0 +1,8 @@
+namespace AlvoRo {
+    /// <summary>
+    /// This class declares no members.
+    /// </summary>
+    public class AlvoRoNative {
+        
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Only reuses SingletonMonoBehaviour, with itself as the type argument.
+/// </summary>
+public class MakeSingleton : SingletonMonoBehaviour<MakeSingleton> {
+    
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// IL2CPP matches this attribute by name on static methods called back from native code; the type
+/// argument is not stored.
+/// </summary>
+public sealed class MonoPInvokeCallbackAttribute : System.Attribute
+{
+	public MonoPInvokeCallbackAttribute(System.Type type)
+	{
+	}
+}
