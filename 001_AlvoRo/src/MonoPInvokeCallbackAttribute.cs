@@ -1,3 +1,5 @@
+namespace AOT;
+
 /// <summary>
 /// IL2CPP matches this attribute by name on static methods called back from native code; the type
 /// argument is not stored.

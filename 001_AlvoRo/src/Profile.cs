@@ -1,5 +1,5 @@
 using UnityEngine;
-using TalriNixSDK;
+using API = TalriNixSDK.API;
 
 public class Profile : MonoBehaviour
 {

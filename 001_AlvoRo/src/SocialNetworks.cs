@@ -131,7 +131,7 @@ public class SocialNetworks : MonoBehaviour {
     {
         // Reuses the friend-list callback to receive the result of the profile info request.
         SocialNetwork.RegisterFriendListCallback(FriendListCB);
-        Profile.GetActiveProfileInfo(NETWORK_FOR_TEST);
+        TalriNixSDK.API.Profile.GetActiveProfileInfo(NETWORK_FOR_TEST);
     }
 
     public void GetScoresCB(int error, Scores.Score[] scores)

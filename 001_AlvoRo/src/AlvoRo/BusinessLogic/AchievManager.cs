@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using TalriNixSDK;
 using TalriNixSDK.API;
-using Monster;
+using static AlvoRo.BusinessLogic.Monster;
 using AlvoRo.Client;
 
 namespace AlvoRo.BusinessLogic

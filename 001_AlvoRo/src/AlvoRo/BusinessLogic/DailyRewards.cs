@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using AlvoRo.Client;
 
 namespace AlvoRo.BusinessLogic
 {
@@ -101,22 +102,22 @@ namespace AlvoRo.BusinessLogic
         private void InitRewards()
         {
             rewards = new List<Pair<RewardType, int>>();
-            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.AmmoBullets));
-            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.HealthPotion));
-            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.MoneyBag));
-            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.T1_1));
-            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.AmmoBullets));
-            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.HealthPotion));
-            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.MoneyBag));
-            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.T1_1));
-            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.AmmoBullets));
-            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.HealthPotion));
-            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.MoneyBag));
-            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.T1_1));
-            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.AmmoBullets));
-            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.HealthPotion));
-            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.MoneyBag));
-            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.T1_1));
+            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.BulletCage));
+            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.Medpack));
+            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.CreditsMediumPack));
+            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.SuperBulletPack));
+            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.BulletCage));
+            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.Medpack));
+            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.CreditsMediumPack));
+            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.SuperBulletPack));
+            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.BulletCage));
+            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.Medpack));
+            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.CreditsMediumPack));
+            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.SuperBulletPack));
+            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.BulletCage));
+            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.Medpack));
+            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.CreditsMediumPack));
+            rewards.Add(new Pair<RewardType, int>(RewardType.Item, (int)IngameItem.ItType.SuperBulletPack));
         }
 
         private void Save()

@@ -1,4 +1,3 @@
-using HeroicDefense.BusinessLogic;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -204,8 +204,8 @@ namespace AlvoRo.BusinessLogic
 			Mercenarie.MercType mercType = (Mercenarie.MercType)(int)Enum.Parse(typeof(Mercenarie.MercType), parsed[0]);
 			int entranceCost = Convert.ToInt32(parsed[1]);
 			int perkPoints = Convert.ToInt32(parsed[2]);
-			// "none" maps to TrooperRifle.
-			Weapon.WpType startWeapon = ((!(parsed[3] != "none")) ? Weapon.WpType.TrooperRifle : ((Weapon.WpType)(int)Enum.Parse(typeof(Weapon.WpType), parsed[3])));
+			// "none" maps to Rifle1.
+			Weapon.WpType startWeapon = ((!(parsed[3] != "none")) ? Weapon.WpType.Rifle1 : ((Weapon.WpType)(int)Enum.Parse(typeof(Weapon.WpType), parsed[3])));
 			int startAmmo = Convert.ToInt32(parsed[4]);
 			List<int> unlockLevels = new List<int>();
 			// An empty column throws FormatException.

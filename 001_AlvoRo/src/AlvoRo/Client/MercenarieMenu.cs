@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using DG.Tweening;
 using AlvoRo.BusinessLogic;
 using Calculator;
-using AlvoRo.BusinessLogic.Items;
+using static AlvoRo.BusinessLogic.Items;
 
 using System.Linq;
 

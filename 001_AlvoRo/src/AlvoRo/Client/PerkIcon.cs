@@ -1,7 +1,7 @@
 using System;
 using DG.Tweening;
 using AlvoRo.BusinessLogic;
-using AlvoRo.BusinessLogic.Perks;
+using static AlvoRo.BusinessLogic.Perks;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DS.Utils;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
-namespace DS.Model
+namespace AlvoRo.BusinessLogic
 {
     /// <summary>
     /// Drives one raid fight: owns the live monster list, loot on the map and corpses, and reports
@@ -20,7 +19,7 @@ namespace DS.Model
         public event Action<int, Monster.MnType> OnMonsterAdded = (a, b) => { };
         public event Action<int>                 OnMonsterRemoved = a => { };
         public event Action<int>                 OnCorpseRemoved = a => { };
-        public event Action<int>                 OnMonsterAttacked = a => { };
+        public event Action<int, int, bool, bool> OnMonsterAttacked = (a, b, c, d) => { };
         public event Action<int, int, int>       OnMonsterHealthUpdated = (a, b, c) => { };
         public event Action<int, int, int>       OnMonsterWhiteBarUpdated = (a, b, c) => { };
         public event Action<int>                 OnMonsterTurnedIntoCorpse = a => { };
@@ -338,6 +337,33 @@ namespace DS.Model
             return true;
         }
 
+        /// <summary>
+        /// Reload paid by a video: the magazine is refilled even with no stock left, and it spends
+        /// a turn like ReloadWeapon.
+        /// </summary>
+        public bool AdsReloadWeapon()
+        {
+            if (!raidData.CurrentAvatar.IsAlive || raidData.CurrentAvatar.CurrentWeapon.EndlessAmmo)
+                return false;
+
+            raidData.CurrentAvatar.ReloadCurrentWeapon(true);
+            GameTurn();
+            return true;
+        }
+
+        public void RestoreAfterSecondLife()
+        {
+            raidData.CurrentAvatar.RestoreToxicLevel();
+            raidData.CurrentAvatar.IncreaseHealth(raidData.CurrentAvatar.MaxHealth);
+            OnPlayerHealthUpdated(raidData.CurrentAvatar.CurrentHealth, raidData.CurrentAvatar.MaxHealth, true);
+            UpdateWhiteBars();
+        }
+
+        public void PlayerDiedAfterSecondLife()
+        {
+            OnPlayerDied();
+        }
+
         private void GameTurn()
         {
             // Queues are reset at the start, not the end, so requests made outside a turn (such as
@@ -429,16 +455,7 @@ namespace DS.Model
             // Removed before effects and the end check, so the battle can end on the last pickup.
             items.Remove(id);
 
-            if (kind == IngameItem.ItKind.Medkit)
-            {
-                raidData.CurrentAvatar.IncreaseHealth(ingItem.GetHealValue());
-                raidData.CurrentAvatar.RestoreToxicLevel();
-            }
-
-            if (kind == IngameItem.ItKind.Ammo)
-            {
-                Singleton<GlobalInventory>.Instance.AddAmmo(ingItem.GetAmmoType(), ingItem.GetAmmoValue());
-            }
+            raidData.CurrentAvatar.TakeItem(kind, ingItem);
                 
             OnItemGainedAndRemoved(id, itemType);
 
@@ -490,36 +507,34 @@ namespace DS.Model
         private void AttackMonster(int id, bool isCrit)
         {
             var monsterAvatar = monsters.First(m => m.Id == id);
+            var isMiss = raidData.CurrentAvatar.IsMissed(monsterAvatar.IsJinked());
 
-            OnMonsterAttacked(monsterAvatar.Id);
+            OnMonsterAttacked(monsterAvatar.Id, monsterAvatar.GetActualDamage(raidData.CurrentAvatar, isCrit, isMiss), isCrit, isMiss);
             
-            // A miss skips damage, crit and death handling, but still raises OnMonsterAttacked.
-            if (raidData.CurrentAvatar.IsMissed(monsterAvatar.IsJinked()))
+            // A miss halves the damage and raises OnPlayerMissed instead of the crit event.
+            if (isMiss)
                 OnPlayerMissed(id);
-            else
+            else if (isCrit)
+                OnPlayerCritAttacked(id, raidData.CurrentAvatar.CritDamage);
+
+            monsterAvatar.Attacked(raidData.CurrentAvatar, isCrit, isMiss);
+            
+            OnPlayerAttacked(raidData.CurrentAvatar.CurrentWeapon.Type);
+            
+            OnMonsterHealthUpdated(monsterAvatar.Id, monsterAvatar.CurrentHealth, monsterAvatar.MaxHealth);
+            
+            if (!monsterAvatar.IsAlive)
             {
-                if (isCrit)
-                    OnPlayerCritAttacked(id, raidData.CurrentAvatar.CritDamage);
-                
-                monsterAvatar.Attacked(raidData.CurrentAvatar, isCrit);
-                
-                OnPlayerAttacked(raidData.CurrentAvatar.CurrentWeapon.Type);
-                
-                OnMonsterHealthUpdated(monsterAvatar.Id, monsterAvatar.CurrentHealth, monsterAvatar.MaxHealth);
-                
-                if (!monsterAvatar.IsAlive)
+                // Monsters with a body stay in monsters as corpses until looted, resurrected
+                // or converted; others leave at once.
+                if (monsterAvatar.HasCorpse)
                 {
-                    // Monsters with a body stay in monsters as corpses until looted, resurrected
-                    // or converted; others leave at once.
-                    if (monsterAvatar.HasCorpse)
-                    {
-                        OnMonsterTurnedIntoCorpse(monsterAvatar.Id);
-                        monsterCorpses.Add(monsterAvatar.Id);
-                    }
-                    else
-                    {
-                        RemoveMonster(monsterAvatar);
-                    }
+                    OnMonsterTurnedIntoCorpse(monsterAvatar.Id);
+                    monsterCorpses.Add(monsterAvatar.Id);
+                }
+                else
+                {
+                    RemoveMonster(monsterAvatar);
                 }
             }
         }
@@ -531,7 +546,7 @@ namespace DS.Model
         {
             var monsterAvatar = monsters.First(m => m.Id == id);
 
-            OnMonsterAttacked(monsterAvatar.Id);
+            OnMonsterAttacked(monsterAvatar.Id, damage, isCrit, false);
 
             if (isCrit)
                 OnPlayerCritAttacked(id, damage);

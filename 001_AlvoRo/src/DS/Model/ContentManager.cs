@@ -1,10 +1,9 @@
-using DS.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-namespace DS.Model
+namespace AlvoRo.BusinessLogic
 {
     /// <summary>
     /// Assigns start, finish and random content to the map objects a DetailSplitter reports. All
@@ -29,7 +28,7 @@ namespace DS.Model
         private RaidData raidData;
 
         public event Action<int, Content.CnType, string> OnContentAdded = delegate { };
-        public event Action<int, int> OnRoomMonsterCountChanged = delegate { };
+        public event Action<int, int, bool> OnRoomMonsterCountChanged = delegate { };
         public event Action<int, Content.CnType, string> OnContentChanged = delegate { };
 
         public ContentManager()
@@ -76,7 +75,7 @@ namespace DS.Model
             corridors.Clear();
         }
 
-        public void FillRooms()
+        public void FillRooms(Configuration config)
         {
             // Start goes first because the finish is the single room or hall farthest from
             // startRoomId. The start is also removed from the lists, so it can't become the
@@ -86,7 +85,36 @@ namespace DS.Model
             // Merging after start and finish are removed keeps them out of the random fill.
             UniteRoomsInCorridors();
 
+            // Terminals take their rooms before the random fill, so they are never overwritten.
+            if (config.NeedAmmoTerminal)
+                CreateTerminal(Content.CnType.AmmoTerminal, Singleton<AmmoTerminalData>.Instance.AmmoCosts.Keys.ElementAt(UnityEngine.Random.Range(0, Singleton<AmmoTerminalData>.Instance.AmmoCosts.Count)).ToString());
+            if (config.NeedHealTerminal)
+                CreateTerminal(Content.CnType.HealTerminal, string.Empty);
+
             FillTypicalRooms();
+        }
+
+        /// <summary>
+        /// Redraws the label of every ambush room left, since a kill quest may have changed which
+        /// monsters are quest targets.
+        /// </summary>
+        public void UpdateAmubshRoomLabels()
+        {
+            foreach (Content c in content.Where(c => c.Type == Content.CnType.Ambush))
+                OnRoomMonsterCountChanged(c.RoomId, battleContent[c.RoomId].Count, battleContent[c.RoomId].Any(m => Singleton<Quests>.Instance.IsQuestMonster(m)));
+        }
+
+        private void CreateTerminal(Content.CnType type, string contentId)
+        {
+            // With no room left for it the terminal is skipped.
+            if (corridors.Count == 0)
+                return;
+
+            int id = corridors[UnityEngine.Random.Range(0, corridors.Count)];
+            corridors.Remove(id);
+
+            content.Add(new Content(id, type, contentId));
+            OnContentAdded(id, type, contentId);
         }
 
         public Content GetContent(int id)
@@ -209,7 +237,7 @@ namespace DS.Model
 
                         this.content.Add(new Content(id, Content.CnType.Ambush, specid));
                         OnContentAdded(id, Content.CnType.Ambush, specid);
-                        OnRoomMonsterCountChanged(id, monsterSpawned);
+                        OnRoomMonsterCountChanged(id, monsterSpawned, drop.Any(m => Singleton<Quests>.Instance.IsQuestMonster(m)));
                         break;
                     case "boxes":
                         this.content.Add(new Content(id, Content.CnType.Box, "box2"));

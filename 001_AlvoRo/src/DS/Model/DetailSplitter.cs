@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-namespace DS.Model
+namespace AlvoRo.BusinessLogic
 {
     /// <summary>
     /// A map object covering Size.X columns rightward from Position.X and Size.Y rows downward

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-namespace DS.Model
+namespace AlvoRo.BusinessLogic
 {
     public class DetailStateKeeper
     {

@@ -1,4 +1,4 @@
-namespace DS.Model {
+namespace AlvoRo.BusinessLogic {
   /// <summary>
   /// Byte-backed, so at most 256 values fit.
   /// </summary>
@@ -11,5 +11,15 @@ namespace DS.Model {
     WideLittleCorridor,
     WideSmallCorridor,
     WidLargeCorridor,
+    CenterHall,
+    SemiHall,
+    JunctionHoriz,
+    JunctionVert,
+    WideLittleCorridorHoriz,
+    WideLittleCorridorVert,
+    WideSmallCorridorHoriz,
+    WideSmallCorridorVert,
+    WideLargeCorridorHoriz,
+    WideLargeCorridorVert,
   }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace DS.Model
+namespace AlvoRo.BusinessLogic
 {
     public class AvailablePreset
     {
@@ -29,7 +29,7 @@ namespace DS.Model
             int num = UnityEngine.Random.Range(data.CurrentLocation.MinMonstersInRoom, data.CurrentLocation.MaxMonstersInRoom + 1);
             for (int i = 0; i < num; i++)
             {
-                monsters.Add(Utils.DropManager<Monster>.GenerateDrop(data.Monsters).Type);
+                monsters.Add(DropManager<Monster>.GenerateDrop(data.Monsters).Type);
             }
 
             return monsters;
@@ -262,6 +262,15 @@ namespace DS.Model
                 else
                     Body[i, lineId] = Convert.ToInt32(line[i].ToString());
             }
+        }
+
+        /// <summary>
+        /// The whole body as one string, Height rows of Width characters each.
+        /// </summary>
+        public void Parse(string body)
+        {
+            for (int j = 0; j < Height; j++)
+                Parse(j, body.Substring(j * Width, Width));
         }
 
         public enum Type : byte

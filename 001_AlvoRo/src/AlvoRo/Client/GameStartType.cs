@@ -1,0 +1,8 @@
+namespace AlvoRo.Client
+{
+    public enum GameStartType
+    {
+        NormalStart,
+        FirstRaid
+    }
+}

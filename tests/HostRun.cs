@@ -1,0 +1,58 @@
+// Runs the built host (the program that plays the Unity player's part) as a child process with its own prefs file
+// and a fixed seed, types the commands into it and returns what it printed. One process per run: the engine stand-in
+// and the game's singletons are static.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace Tests
+{
+	public sealed class HostRun : IDisposable
+	{
+		public readonly string Prefs = Path.Combine(Path.GetTempPath(), "alvoro-prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+
+		public int Seed = 1;
+
+		private static readonly string HostDll = typeof(HostRun).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "HostDll").Value;
+
+		// Starts the host on this player's prefs, types the commands (then quit) and returns standard output.
+		public string Run(params string[] commands)
+		{
+			ProcessStartInfo info = new ProcessStartInfo("dotnet")
+			{
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+				UseShellExecute = false,
+				WorkingDirectory = Path.GetDirectoryName(HostDll),
+			};
+			foreach (string arg in new[] { HostDll, "--prefs", Prefs, "--seed", Seed.ToString() })
+			{
+				info.ArgumentList.Add(arg);
+			}
+			using (Process process = Process.Start(info))
+			{
+				process.ErrorDataReceived += (s, e) => { };
+				process.BeginErrorReadLine();
+				foreach (string command in commands.Append("quit"))
+				{
+					process.StandardInput.WriteLine(command);
+				}
+				process.StandardInput.Close();
+				string output = process.StandardOutput.ReadToEnd();
+				if (!process.WaitForExit(60000))
+				{
+					process.Kill();
+				}
+				return output;
+			}
+		}
+
+		public void Dispose()
+		{
+			File.Delete(Prefs);
+		}
+	}
+}
