@@ -51,6 +51,17 @@ namespace Host
 			{ "RaidMenu.spinCost", "spin" },
 			{ "RaidMenu.startRaidButton", "start" },
 			{ "QuestCompleteNotification.questDesc", "shadow" },
+			{ "SpaceshipMenu.upgradeButton", "upgrade" },
+			{ "SpaceshipMenu.exploreButton", "explore" },
+			{ "SpaceshipMenu.upgrade", "normalState" },
+			{ "SpaceshipMenu.explore", "normalState" },
+			{ "SpaceshipMenu.takeRewardButton", "takeRewardState" },
+			{ "MercenarieMenu.healthPerk.labelText", "healthPerk.label" },
+			{ "MercenarieMenu.armorPerk.labelText", "armorPerk.label" },
+			{ "MercenarieMenu.critPerk.labelText", "critPerk.label" },
+			{ "ArsenalMenu.showSellButton", "showSellContent" },
+			{ "ArsenalMenu.sellButton", "sellContent" },
+			{ "NoEnergyMenu.freeEnergyButton", "freeEnergyGroup" },
 		};
 
 		private static Dictionary<string, object> Values()
@@ -111,8 +122,9 @@ namespace Host
 				{ "MercenariesListViewer.upgradeButton", "@ui.merc.upgrade" },
 				{ "MercIcon.shine", false },
 				{ "MercIcon.label", false },
-				{ "DailyRewardPanel.okay", false },
-				{ "DailyRewardPanel.border", false },
+				{ "MercActionsPanel.label", "!" },
+				{ "DailyRewardPanel.okay", "taken" },
+				{ "DailyRewardPanel.border", "today" },
 				{ "DailyRewardMenu.window", "@ui.dailyreward.title" },
 				{ "DailyRewardMenu.takeRewardButton", "@ui.dailyreward.take" },
 				{ "RaidMenu.slots", 3 },
@@ -120,6 +132,7 @@ namespace Host
 				{ "RaidMenu.roomColors", locationColors },
 				{ "MonsterInfoMenu.abilityDescs", 3 },
 				{ "MonsterInfoMenu.abilityIcons", 3 },
+				{ "MonsterInfoMenu.monsterNoAbilities", "@ui.monsterinfo.noabilities" },
 				{ "SecondLifeMenu.sortedDigitSprites", 9 },
 				{ "LevelCompleteMenu.rewardSlots", 3 },
 				{ "RaidStatsGroup.panels", 3 },
@@ -158,6 +171,8 @@ namespace Host
 			{
 				Inspector.Shared[type] = new GameObject(type.Name).AddComponent(type);
 			}
+			// The scene's camera, which Camera.main finds (DragGoldbox).
+			new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
 			GameObject canvas = new GameObject("Canvas");
 			ScreenRoot = Child(canvas.transform, "screens");
 			MenuRoot = Child(canvas.transform, "menus");
@@ -174,6 +189,19 @@ namespace Host
 			foreach (Component manager in Inspector.Shared.Values.ToArray())
 			{
 				Fill(manager);
+			}
+			// A map room's icon is one map cell (16 units) in size (the blank art has no native size), so that the
+			// raycast of a tap at a room's centre finds that room's icon and not a neighbour's.
+			foreach (Room room in Inspector.PrefabRoot.GetComponentsInChildren<Room>(true))
+			{
+				((RectTransform)room.icon.transform).sizeDelta = new Vector2(16f, 16f);
+			}
+			// The battle panel's ability icons, one for each ability (BattlePanel.BlickAbility finds a shield by its
+			// sprite's name).
+			foreach (BattlePanel panel in Inspector.PrefabRoot.GetComponentsInChildren<BattlePanel>(true))
+			{
+				List<Sprite> icons = Enum.GetNames(typeof(Monster.AbilityType)).Select(a => new Sprite { name = "icon_ability_" + a.ToLower() }).ToList();
+				Inspector.Set(Commands.Resolve(panel, "abilitySpHolder"), "sprites", icons);
 			}
 		}
 

@@ -1,8 +1,9 @@
 // The host that plays the Unity player's part for the game's scripts: it builds the loader scene, runs the frame loop
 // (the scene "alvoro" is built when the Loader asks for it) and reads typed commands from standard input (Commands.cs).
-// Start: dotnet run --project host -- [--prefs FILE] [--fresh] [--seed N]
+// Start: dotnet run --project host -- [--prefs FILE] [--fresh] [--seed N] [--sample]
 // --prefs: the PlayerPrefs file (default $ALVORO_PREFS, else playerprefs.json in the current directory); --fresh:
-// deletes it first (a new player); --seed: seeds UnityEngine.Random. Debug logs go to standard error.
+// deletes it first (a new player); --seed: seeds UnityEngine.Random; --sample: builds the SDK sample's scene
+// (SampleScene.cs) instead of the game's loader scene. Debug logs go to standard error.
 using System;
 using System.IO;
 using UnityEngine;
@@ -17,6 +18,7 @@ namespace Host
 		{
 			string prefs = PlayerPrefs.FilePath;
 			bool fresh = false;
+			bool sample = false;
 			int seed = Environment.TickCount;
 			for (int i = 0; i < args.Length; i++)
 			{
@@ -25,7 +27,8 @@ namespace Host
 					case "--prefs": prefs = args[++i]; break;
 					case "--fresh": fresh = true; break;
 					case "--seed": seed = int.Parse(args[++i]); break;
-					default: Console.Error.WriteLine("usage: Host [--prefs FILE] [--fresh] [--seed N]"); return 2;
+					case "--sample": sample = true; break;
+					default: Console.Error.WriteLine("usage: Host [--prefs FILE] [--fresh] [--seed N] [--sample]"); return 2;
 				}
 			}
 			prefs = Path.GetFullPath(prefs);
@@ -37,7 +40,7 @@ namespace Host
 			UnityEngine.Random.InitState(seed);
 
 			Player.SceneBuilders["alvoro"] = AlvoroScene.BuildAlvoro;
-			Player.Build(AlvoroScene.BuildLoader);
+			Player.Build(sample ? SampleScene.Build : AlvoroScene.BuildLoader);
 			Commands.Run(Commands.SettleSeconds);
 			Report();
 

@@ -1,7 +1,8 @@
 // Stands in for the Fyber ads plug-in (namespace FyberPlugin) as Client/FyberController.cs and root
 // FyberExample.cs call it: an ad is always available. A request raises AdAvailable at once; Ad.Start()
 // raises AdStarted and then AdFinished with status OK and "CLOSE_FINISHED", so a video counts as watched
-// to the end and an interstitial closes at once. Nothing is downloaded or shown.
+// to the end and an interstitial closes at once. Nothing is downloaded or shown; each ad started is printed to stdout
+// as one line.
 using System;
 
 namespace FyberPlugin
@@ -126,6 +127,7 @@ namespace FyberPlugin
 
 		public void Start()
 		{
+			Console.WriteLine("Fyber: " + AdFormat + " shown to the end and closed");
 			FyberCallback.RaiseAdStarted(this);
 			FyberCallback.RaiseAdFinished(new AdResult(AdFormat, AdStatus.OK, "CLOSE_FINISHED"));
 		}

@@ -15,6 +15,9 @@ namespace Tests
 
 		public int Seed = 1;
 
+		// Starts the SDK sample (--sample) instead of the game.
+		public bool Sample;
+
 		private static readonly string HostDll = typeof(HostRun).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "HostDll").Value;
 
 		// Starts the host on this player's prefs, types the commands (then quit) and returns standard output.
@@ -28,7 +31,7 @@ namespace Tests
 				UseShellExecute = false,
 				WorkingDirectory = Path.GetDirectoryName(HostDll),
 			};
-			foreach (string arg in new[] { HostDll, "--prefs", Prefs, "--seed", Seed.ToString() })
+			foreach (string arg in new[] { HostDll, "--prefs", Prefs, "--seed", Seed.ToString() }.Concat(Sample ? new[] { "--sample" } : new string[0]))
 			{
 				info.ArgumentList.Add(arg);
 			}
@@ -48,6 +51,25 @@ namespace Tests
 				}
 				return output;
 			}
+		}
+
+		// Saves a value on this player's prefs before a run, as the game would have saved it.
+		public void SetPref(string key, int value)
+		{
+			UnityEngine.PlayerPrefs.FilePath = Prefs;
+			UnityEngine.PlayerPrefs.SetInt(key, value);
+		}
+
+		public void SetPref(string key, string value)
+		{
+			UnityEngine.PlayerPrefs.FilePath = Prefs;
+			UnityEngine.PlayerPrefs.SetString(key, value);
+		}
+
+		public string GetPref(string key)
+		{
+			UnityEngine.PlayerPrefs.FilePath = Prefs;
+			return UnityEngine.PlayerPrefs.HasKey(key) ? UnityEngine.PlayerPrefs.GetString(key, UnityEngine.PlayerPrefs.GetInt(key).ToString()) : null;
 		}
 
 		public void Dispose()

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
 	internal static class Cloner
 	{
-		internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, Tuple<Vector3, Quaternion> placement)
+		internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
 		{
 			if (original == null)
 			{
@@ -45,12 +45,7 @@ namespace UnityEngine
 			{
 				Engine.roots.Add(clone);
 			}
-			if (placement != null)
-			{
-				t.position = placement.Item1;
-				t.rotation = placement.Item2;
-			}
-			else if (parent != null && worldPositionStays)
+			if (parent != null && worldPositionStays)
 			{
 				t.position = source.tr.position;
 				t.rotation = source.tr.rotation;

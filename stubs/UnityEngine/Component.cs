@@ -12,7 +12,6 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return owner; } }
 		public Transform transform { get { return owner != null ? owner.tr : null; } }
-		public string tag { get { return owner.tag; } set { owner.tag = value; } }
 
 		public bool CompareTag(string tag) { return owner.tag == tag; }
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }

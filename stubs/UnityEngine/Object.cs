@@ -49,16 +49,12 @@ namespace UnityEngine
 
 		// Instantiate: GameObjects and Components are cloned with their whole hierarchy (see Cloner), other
 		// objects (Sprite, TextAsset ...) are copied member by member.
-		public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, false, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Instantiate(original, parent, false, null); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Instantiate(original, parent, instantiateInWorldSpace, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, null, true, Tuple.Create(position, rotation)); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Instantiate(original, parent, true, Tuple.Create(position, rotation)); }
+		public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, false); }
+		public static Object Instantiate(Object original, Transform parent) { return Cloner.Instantiate(original, parent, false); }
+		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Instantiate(original, parent, instantiateInWorldSpace); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
 		// Destroy takes effect at the end of the frame (after t seconds of game time when t > 0).
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
@@ -97,7 +93,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]

@@ -117,7 +117,8 @@ namespace TalriNixSDK.API
 		}
 
 		/// <summary>
-		/// The merged table comes back through the callback of RegisterSynchAchievementsCallBack.
+		/// The table sent to the network is printed to stdout as one line ("id=percent" for each achievement);
+		/// the merged table comes back through the callback of RegisterSynchAchievementsCallBack.
 		/// </summary>
 		public static void ProfileSyncAchievements(SocialNetworkProfiler network, Dictionary<int, int> achievements,
 			bool flag1, bool flag2)
@@ -126,6 +127,10 @@ namespace TalriNixSDK.API
 			int[] values = new int[achievements.Count];
 			achievements.Keys.CopyTo(ids, 0);
 			achievements.Values.CopyTo(values, 0);
+			string[] pairs = new string[ids.Length];
+			for (int i = 0; i < ids.Length; i++)
+				pairs[i] = ids[i] + "=" + values[i];
+			Console.WriteLine("TalriNixSDK achievements synced: " + network + " " + string.Join(" ", pairs));
 			Natives.profileSyncAchievements((int)network, ids, values);
 		}
 

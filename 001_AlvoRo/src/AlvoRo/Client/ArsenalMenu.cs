@@ -242,8 +242,9 @@ namespace AlvoRo.Client
             
             int price = Weapons.Instance.GetPriceByType(weapons[currentIndex].Y);
             // RemoveAt shifts later cards down by one, so indexes stored in equipedWeaponIds for
-            // later cards point one card too far afterwards.
+            // later cards are shifted with them.
             weapons.RemoveAt(currentIndex);
+            equipedWeaponIds = equipedWeaponIds.Select(i => i > currentIndex ? i - 1 : i).ToList();
 
             
             Quests.Instance.RegisterEvent(Quest.QtType.SellWeapons, 1);

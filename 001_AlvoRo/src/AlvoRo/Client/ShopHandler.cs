@@ -46,7 +46,7 @@ namespace AlvoRo.Client
         
         public void PurchaseCallback(int product, Purchases.PurchaseStates state, Dictionary<string, string> additionalParams)
         {
-            // Any state other than the enum default counts as a successful purchase.
+            // Any state other than the enum default (PURCHASE_SUCCESS) is an error.
             bool result = state != default(Purchases.PurchaseStates);
             
             string itemName = String.Empty;
@@ -67,8 +67,7 @@ namespace AlvoRo.Client
                 EnergyManager.Instance.Disable();
             }
             
-            // An unknown product is reported as successful, so listeners always receive a
-            // callback.
+            // An unknown product is reported as failed, so listeners always receive a callback.
             OnProductPurchased(itemName, string.IsNullOrEmpty(itemName) || result);
         }
 

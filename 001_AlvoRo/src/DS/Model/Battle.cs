@@ -383,6 +383,7 @@ namespace AlvoRo.BusinessLogic
                 monstersToMutate.Remove(monster.Id);
                 monster.Ressurect();
                 monsterCorpses.Remove(monster.Id);
+                raidData.DecreaseMonsterKills();
                     
                 OnMonsterRessurected(monster.Id);
                 OnMonsterHealthUpdated(monster.Id, monster.CurrentHealth, monster.MaxHealth);
@@ -394,6 +395,7 @@ namespace AlvoRo.BusinessLogic
 
                 monster.DoDoubleShell();
                 monsterCorpses.Remove(monster.Id);
+                raidData.DecreaseMonsterKills();
                 OnMonsterMutatedToSecondShell(monster.Id, monster.MonsterType);
                 OnMonsterHealthUpdated(monster.Id, monster.CurrentHealth, monster.MaxHealth);
             }
@@ -404,6 +406,7 @@ namespace AlvoRo.BusinessLogic
             
             foreach(var m in monstersToSpawn)
                 SpawnMonster(m);
+            raidData.IncreaseMonsterCount(monstersToSpawn.Count);
             
             UpdateWhiteBars();
             raidData.DecreaseCoolDown();
@@ -525,6 +528,8 @@ namespace AlvoRo.BusinessLogic
             
             if (!monsterAvatar.IsAlive)
             {
+                RegisterKill(monsterAvatar);
+
                 // Monsters with a body stay in monsters as corpses until looted, resurrected
                 // or converted; others leave at once.
                 if (monsterAvatar.HasCorpse)
@@ -557,6 +562,8 @@ namespace AlvoRo.BusinessLogic
                 
             if (!monsterAvatar.IsAlive)
             {
+                RegisterKill(monsterAvatar);
+
                 if (monsterAvatar.HasCorpse)
                 {
                     OnMonsterTurnedIntoCorpse(monsterAvatar.Id);
@@ -567,6 +574,22 @@ namespace AlvoRo.BusinessLogic
                     RemoveMonster(monsterAvatar);
                 }
             }
+        }
+
+        /// <summary>
+        /// A kill counts for the raid stats, the kill quests and the achievements, which also look
+        /// at the weapon in hand and the player's health.
+        /// </summary>
+        private void RegisterKill(MonsterAvatar monsterAvatar)
+        {
+            raidData.IncreaseMonsterKills();
+            Singleton<Quests>.Instance.RegisterMonsterKill(monsterAvatar.MonsterType);
+            Singleton<AchievManager>.Instance.RegisterMonsterKill(Monster.GetFamily(monsterAvatar.MonsterType), Weapon.IsChaingun(raidData.CurrentAvatar.CurrentWeapon.Type));
+
+            if (Weapon.IsShotgun(raidData.CurrentAvatar.CurrentWeapon.Type))
+                Singleton<AchievManager>.Instance.RegisterShotgunKill();
+            if (raidData.CurrentAvatar.IsHealthOnePercent())
+                Singleton<AchievManager>.Instance.RegisterOnePercentKill();
         }
 
         #region monsters actions

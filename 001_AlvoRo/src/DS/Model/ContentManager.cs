@@ -92,6 +92,7 @@ namespace AlvoRo.BusinessLogic
                 CreateTerminal(Content.CnType.HealTerminal, string.Empty);
 
             FillTypicalRooms();
+            raidData.IncreaseRoomCount(content.Count);
         }
 
         /// <summary>
@@ -221,8 +222,11 @@ namespace AlvoRo.BusinessLogic
             foreach (int id in corridors)
             {
                 // This local hides the field, so the content list is reached through this.content
-                // below.
-                string content = DropManager<string>.GenerateDrop(raidData.CurrentLocation.Content);
+                // below. The Carnage event fills every room with monsters, the Boxes event with
+                // boxes.
+                string content = raidData.CurrentMapEvent == MapEvent.Carnage ? "monsters" :
+                    raidData.CurrentMapEvent == MapEvent.Boxes ? "boxes" :
+                    DropManager<string>.GenerateDrop(raidData.CurrentLocation.Content);
                 switch (content)
                 {
                     case "monsters":
@@ -234,6 +238,7 @@ namespace AlvoRo.BusinessLogic
                         int monsterSpawned = drop.Count;
 
                         battleContent.Add(id, drop);
+                        raidData.IncreaseMonsterCount(monsterSpawned);
 
                         this.content.Add(new Content(id, Content.CnType.Ambush, specid));
                         OnContentAdded(id, Content.CnType.Ambush, specid);

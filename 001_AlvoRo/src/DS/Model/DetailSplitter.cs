@@ -38,9 +38,9 @@ namespace AlvoRo.BusinessLogic
 
         public bool IsWideCorridor()
         {
-            return Type == ExplorableType.WidLargeCorridor ||
-                            Type == ExplorableType.WideLittleCorridor ||
-                            Type == ExplorableType.WideSmallCorridor;
+            return Type == ExplorableType.WideLargeCorridorHoriz || Type == ExplorableType.WideLargeCorridorVert ||
+                            Type == ExplorableType.WideLittleCorridorHoriz || Type == ExplorableType.WideLittleCorridorVert ||
+                            Type == ExplorableType.WideSmallCorridorHoriz || Type == ExplorableType.WideSmallCorridorVert;
         }
     }
 
@@ -203,14 +203,14 @@ namespace AlvoRo.BusinessLogic
                             if (IsRectFilled(5, i, j, 4, 2))
                             {
                                 FillRect(5, i, j, 4, 2);
-                                Objects.Add(new Explorable(IdCounter++, Explorable.NoParent, ExplorableType.WideLittleCorridor, new Pair<int, int>(i, j), new Pair<int, int>(4, 2)));
+                                Objects.Add(new Explorable(IdCounter++, Explorable.NoParent, ExplorableType.WideLittleCorridorHoriz, new Pair<int, int>(i, j), new Pair<int, int>(4, 2)));
                                 // IdCounter - 1 is the id just given to this corridor.
                                 CreateWideHorizCorridorParts(IdCounter - 1, i, j, 1);
                             }
                             if (IsRectFilled(5, i, j, 2, 4))
                             {
                                 FillRect(5, i, j, 2, 4);
-                                Objects.Add(new Explorable(IdCounter++, Explorable.NoParent, ExplorableType.WideLittleCorridor, new Pair<int, int>(i, j), new Pair<int, int>(2, 4)));
+                                Objects.Add(new Explorable(IdCounter++, Explorable.NoParent, ExplorableType.WideLittleCorridorVert, new Pair<int, int>(i, j), new Pair<int, int>(2, 4)));
                                 CreateWideVertCorridorParts(IdCounter - 1, i, j, 1);
                             }
                         }
@@ -223,13 +223,13 @@ namespace AlvoRo.BusinessLogic
                             if (IsRectFilled(4, i, j, 6, 2))
                             {
                                 FillRect(4, i, j, 6, 2);
-                                Objects.Add(new Explorable(IdCounter++, Explorable.NoParent, ExplorableType.WideSmallCorridor, new Pair<int, int>(i, j), new Pair<int, int>(6, 2)));
+                                Objects.Add(new Explorable(IdCounter++, Explorable.NoParent, ExplorableType.WideSmallCorridorHoriz, new Pair<int, int>(i, j), new Pair<int, int>(6, 2)));
                                 CreateWideHorizCorridorParts(IdCounter - 1, i, j, 2);
                             }
                             if (IsRectFilled(4, i, j, 2, 6))
                             {
                                 FillRect(4, i, j, 2, 6);
-                                Objects.Add(new Explorable(IdCounter++, Explorable.NoParent, ExplorableType.WideSmallCorridor, new Pair<int, int>(i, j), new Pair<int, int>(2, 6)));
+                                Objects.Add(new Explorable(IdCounter++, Explorable.NoParent, ExplorableType.WideSmallCorridorVert, new Pair<int, int>(i, j), new Pair<int, int>(2, 6)));
                                 CreateWideVertCorridorParts(IdCounter - 1, i, j, 2);
                             }
                         }
@@ -242,13 +242,13 @@ namespace AlvoRo.BusinessLogic
                             if (IsRectFilled(6, i, j, 8, 2))
                             {
                                 FillRect(6, i, j, 8, 2);
-                                Objects.Add(new Explorable(IdCounter++, Explorable.NoParent, ExplorableType.WidLargeCorridor, new Pair<int, int>(i, j), new Pair<int, int>(8, 2)));
+                                Objects.Add(new Explorable(IdCounter++, Explorable.NoParent, ExplorableType.WideLargeCorridorHoriz, new Pair<int, int>(i, j), new Pair<int, int>(8, 2)));
                                 CreateWideHorizCorridorParts(IdCounter - 1, i, j, 3);
                             }
                             if (IsRectFilled(6, i, j, 2, 8))
                             {
                                 FillRect(6, i, j, 2, 8);
-                                Objects.Add(new Explorable(IdCounter++, Explorable.NoParent, ExplorableType.WidLargeCorridor, new Pair<int, int>(i, j), new Pair<int, int>(2, 8)));
+                                Objects.Add(new Explorable(IdCounter++, Explorable.NoParent, ExplorableType.WideLargeCorridorVert, new Pair<int, int>(i, j), new Pair<int, int>(2, 8)));
                                 CreateWideVertCorridorParts(IdCounter - 1, i, j, 3);
                             }
                         }
@@ -260,11 +260,11 @@ namespace AlvoRo.BusinessLogic
                     {
                         if (IsRectFilled(1, i, j, 1, 2))
                         {
-                            Objects.Add(new Explorable(IdCounter++, Explorable.NoParent, ExplorableType.Junction, new Pair<int, int>(i, j), new Pair<int, int>(1, 2)));
+                            Objects.Add(new Explorable(IdCounter++, Explorable.NoParent, ExplorableType.JunctionHoriz, new Pair<int, int>(i, j), new Pair<int, int>(1, 2)));
                         }
                         else if (IsRectFilled(1, i, j, 2, 1))
                         {
-                            Objects.Add(new Explorable(IdCounter++, Explorable.NoParent, ExplorableType.Junction, new Pair<int, int>(i, j), new Pair<int, int>(2, 1)));
+                            Objects.Add(new Explorable(IdCounter++, Explorable.NoParent, ExplorableType.JunctionVert, new Pair<int, int>(i, j), new Pair<int, int>(2, 1)));
                         }
                     }
                 }
@@ -310,9 +310,9 @@ namespace AlvoRo.BusinessLogic
         {
             foreach (Explorable obj in Objects)
             {
-                // A horizontal junction (Size.X 2) links the objects directly above and below its
-                // Position. A vertical one links those to its left and right.
-                if (obj.Type == ExplorableType.Junction)
+                // A JunctionVert (Size.X 2) links the objects directly above and below its
+                // Position. A JunctionHoriz links those to its left and right.
+                if (obj.Type == ExplorableType.JunctionHoriz || obj.Type == ExplorableType.JunctionVert)
                 {
                     Explorable First, Second;
 

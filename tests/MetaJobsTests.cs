@@ -1,0 +1,253 @@
+// The main-menu jobs beside the mercenaries: opening goldboxes (J20), the shop (J21), the spaceship upgrade and
+// expedition (J22, J23), quests (J24), local notifications (J27), ads pacing (J28), the exit menu (J29), the hidden
+// debug menu (J30) and achievements (J31). Each test plays a player who has passed the tutorial raid, through the host.
+using System;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using AlvoRo;
+using AlvoRo.BusinessLogic;
+using Xunit;
+
+namespace Tests
+{
+	public class MetaJobsTests
+	{
+		// A player on the main menu; unless dailyReward, the day's reward was already taken.
+		private static HostRun Player(bool dailyReward = false)
+		{
+			HostRun p = new HostRun();
+			p.SetPref("Tutorial1.passed", 1);
+			if (!dailyReward)
+			{
+				p.SetPref("DailyRewards.data1", DateTime.Now.ToBinary().ToString());
+			}
+			return p;
+		}
+
+		// The password that the owning class encrypts its saved values with.
+		private static string Key<T>()
+		{
+			return (string)typeof(T).GetField("EncriptionPassword", BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue();
+		}
+
+		private static void SetEncrypted<T>(HostRun p, string key, string value)
+		{
+			p.SetPref(key, B64X.Encrypt(value, Key<T>()));
+		}
+
+		private static string GetEncrypted<T>(HostRun p, string key)
+		{
+			string value = p.GetPref(key);
+			return value == null ? null : B64X.Decrypt(value, Key<T>());
+		}
+
+		[Fact]
+		public void GoldboxOpensWhenDraggedUpAndDealsThreeGrantedCards()
+		{
+			using (HostRun p = Player())
+			{
+				SetEncrypted<GlobalInventory>(p, "GlobalInventory.data1", "1");
+				string[] o = p.Run("click IntroScreen.skipButton", "click MainMenu.shopButton",
+					"drag OpenGoldboxMenu.dragGoldbox 0 -50", "show", "drag OpenGoldboxMenu.dragGoldbox 0 50", "wait 1", "show").Split("menu MainMenu");
+
+				// A short drag (released below y -10) snaps the box back unopened.
+				Assert.Contains("goldboxesCount: 1", o[1]);
+				Assert.Equal(3, Regex.Matches(o[2], @"^extendPref\(Clone\)\.caption: ", RegexOptions.Multiline).Count);
+				Assert.Equal("0", GetEncrypted<GlobalInventory>(p, "GlobalInventory.data1"));
+				Assert.Equal("1", p.GetPref("StatManager.TotalCasesOpened"));
+				// Seed 1 deals a location, a monster and 500 credits, each granted at once.
+				Assert.Contains("extendPref(Clone).caption: Credits", o[2]);
+				Assert.Equal("500", GetEncrypted<Credits>(p, "Credits.data"));
+				Assert.DoesNotContain("exception:", o[2]);
+			}
+		}
+
+		[Fact]
+		public void ShopPurchaseAnsweredUnpaidGrantsNothing()
+		{
+			using (HostRun p = Player())
+			{
+				string o = p.Run("click IntroScreen.skipButton", "click MainMenu.shopButton", "click ShopMenu.cases1Button", "click ShopMenu.cases10Button", "show");
+
+				Assert.Contains("menu ShopMenu", o);
+				Assert.Contains("cases10Cost: 0.99 USD", o);
+				Assert.DoesNotContain("shopButtonNotifLabel", o);
+				Assert.Null(p.GetPref("AdsLocked"));
+				Assert.Null(GetEncrypted<GlobalInventory>(p, "GlobalInventory.data1"));
+				Assert.DoesNotContain("exception:", o);
+			}
+		}
+
+		[Fact]
+		public void HoldingUpgradePaysCreditsIntoTheShipAndStopsAtTheNextLevel()
+		{
+			using (HostRun p = Player())
+			{
+				SetEncrypted<Credits>(p, "Credits.data", "130");
+				string[] o = p.Run("click IntroScreen.skipButton", "click MainMenu.spaceshipIcon.spaceshipNormalButton",
+					"press SpaceshipMenu.upgradeButton", "wait 0.5", "show", "release SpaceshipMenu.upgradeButton",
+					"press SpaceshipMenu.upgradeButton", "release SpaceshipMenu.upgradeButton",
+					"press SpaceshipMenu.upgradeButton", "release SpaceshipMenu.upgradeButton", "show").Split("menu SpaceshipMenu");
+
+				// 100 credits reach level 1 and the hold stops there, with 30 still on the account.
+				Assert.Contains("level: Level 1", o[1]);
+				Assert.Contains("upgradeProgress: 100/200", o[1]);
+				// The next hold pays the last 30; with no credits left the third pays nothing.
+				Assert.Contains("upgradeProgress: 130/200", o[2]);
+				Assert.Equal("0", GetEncrypted<Credits>(p, "Credits.data"));
+				Assert.Equal("1", GetEncrypted<Spaceship>(p, "Spaceship.data1"));
+				Assert.Equal("130", GetEncrypted<Spaceship>(p, "Spaceship.data2"));
+			}
+		}
+
+		[Fact]
+		public void ExpeditionReturnsAfterItsTripTimeWithItemRewards()
+		{
+			using (HostRun p = Player())
+			{
+				SetEncrypted<Spaceship>(p, "Spaceship.data1", "1");
+				p.Seed = 2;
+				string[] o = p.Run("click IntroScreen.skipButton", "click MainMenu.spaceshipIcon.spaceshipNormalButton",
+					"click SpaceshipMenu.exploreButton", "show", "click MainMenu.spaceshipIcon.spaceshipNormalButton",
+					"click SpaceshipMenu.exploreButton", "wait 10", "show", "click MainMenu.spaceshipIcon.spaceshipTakeRewardButton",
+					"click SpaceshipMenu.takeRewardButton", "show").Split("menu MainMenu");
+
+				// A level 1 trip lasts 10 s (config spaceship table); exploring again while away is ignored.
+				Assert.Matches(@"spaceshipIcon\.timer: 00:(09|10)", o[1]);
+				Assert.Single(Regex.Matches(string.Join("", o), "send \\d+ in 00:00:\\d+: AlvoRo \\| The spaceship is back"));
+				Assert.Contains("spaceshipIcon.spaceshipTakeRewardButton [button]", o[2]);
+				Assert.StartsWith("Normal ", GetEncrypted<Spaceship>(p, "Spaceship.data3"));
+				// Seed 2 brings one small credits pack (level 1: one item), paid at once.
+				Assert.Equal("50", GetEncrypted<Credits>(p, "Credits.data"));
+				Assert.DoesNotContain("spaceshipTakeRewardButton", o[3]);
+			}
+		}
+
+		[Fact]
+		public void CompletedQuestIsClaimedForCreditsOrGoldboxAndReplaced()
+		{
+			using (HostRun p = Player())
+			{
+				p.SetPref("Quests.data1", "9 3 3 15 3");
+				p.SetPref("Quests.data2", "5 0 1 -1 0");
+				p.SetPref("Quests.data3", "10 1 1 -1 0");
+				string o = p.Run("click IntroScreen.skipButton", "click MainMenu.questsButton", "show", "click QuestMenu.questPanels[1].button",
+					"click QuestMenu.questPanels[0].button", "click QuestMenu.questPanels[2].button", "show");
+
+				Assert.Contains("questPanels[0].questDesc: Gather 3 ammo", o);
+				Assert.Contains("questPanels[0].rewardValue: 15", o);
+				Assert.Contains("questPanels[1].progressText: 0/1", o);
+				// A quest still in progress cannot be claimed.
+				Assert.Contains("error: QuestMenu.questPanels[1].button is not interactable", o);
+				Assert.Equal("15", GetEncrypted<Credits>(p, "Credits.data"));
+				Assert.Equal("1", GetEncrypted<GlobalInventory>(p, "GlobalInventory.data1"));
+				Assert.NotEqual("9 3 3 15 3", p.GetPref("Quests.data1"));
+				Assert.Equal("5 0 1 -1 0", p.GetPref("Quests.data2"));
+				Assert.NotEqual("10 1 1 -1 0", p.GetPref("Quests.data3"));
+			}
+		}
+
+		[Fact]
+		public void RemindersAreScheduledAtLaunchAndCancelledWhenSwitchedOff()
+		{
+			using (HostRun p = Player())
+			{
+				string on = p.Run();
+				foreach (string days in new[] { "1", "3", "7", "14" })
+				{
+					Assert.Contains("in " + days + ".00:00:00: AlvoRo | ", on);
+				}
+				string id = p.GetPref("NotificationManager.LaunchReminder14Day");
+
+				p.SetPref("NotificationManager.isEnabled", 0);
+				string off = p.Run();
+				Assert.Contains("LocalNotification: cancel " + id, off);
+				Assert.DoesNotContain("LocalNotification: send", off);
+				Assert.Equal("0", p.GetPref("NotificationManager.LaunchReminder14Day"));
+			}
+		}
+
+		[Fact]
+		public void InterstitialsShowFromTheThirdLaunchAlternatingNetworks()
+		{
+			string[] take = { "click IntroScreen.skipButton", "click DailyRewardMenu.takeRewardButton",
+				"click MainMenu.spaceshipIcon.spaceshipTakeRewardButton", "click SpaceshipMenu.takeRewardButton", "show" };
+			foreach (int launches in new[] { 0, 2 })
+			{
+				using (HostRun p = Player(true))
+				{
+					p.SetPref("PlayerProfile.LaunchCount", launches);
+					SetEncrypted<Spaceship>(p, "Spaceship.data1", "1");
+					SetEncrypted<Spaceship>(p, "Spaceship.data3", "NeedTakeReward 0 0");
+					string o = p.Run(take);
+
+					if (launches == 0)
+					{
+						Assert.DoesNotContain("Fyber:", o);
+						Assert.DoesNotContain("Chartboost:", o);
+						// The rate prompt waits for the fourth raid of a session.
+						Assert.DoesNotContain("menu RateGameMenu", o);
+					}
+					else
+					{
+						int fyber = o.IndexOf("Fyber: INTERSTITIAL shown", StringComparison.Ordinal);
+						Assert.InRange(fyber, 0, o.IndexOf("Chartboost: interstitial shown", StringComparison.Ordinal));
+					}
+				}
+			}
+		}
+
+		[Fact]
+		public void EscapeOnTheMainMenuAloneAsksBeforeQuitting()
+		{
+			using (HostRun p = Player())
+			{
+				string[] o = p.Run("click IntroScreen.skipButton", "click MainMenu.questsButton", "key escape", "show", "key escape", "show",
+					"key escape", "show", "key escape", "click ExitMenu.exitButton").Split("menu MainMenu");
+
+				// Escape from another menu only closes that menu.
+				Assert.DoesNotContain("menu ExitMenu", o[1]);
+				Assert.Contains("menu ExitMenu", o[2]);
+				Assert.DoesNotContain("menu ExitMenu", o[3]);
+				Assert.EndsWith("the game quit (Application.Quit)\n", o[3]);
+			}
+		}
+
+		[Fact]
+		public void DebugButtonIsHiddenInRelease()
+		{
+			using (HostRun p = Player())
+			{
+				string o = p.Run("click IntroScreen.skipButton", "show", "click MainMenu.debugButton");
+
+				Assert.Contains("menu MainMenu", o);
+				Assert.DoesNotContain("debugButton [button]", o);
+				Assert.Contains("error: MainMenu.debugButton is not a visible button", o);
+			}
+		}
+
+		[Fact]
+		public void AchievementsSyncOnlyWhenSignedIn()
+		{
+			string[] play = { "click IntroScreen.skipButton", "click MainMenu.achievsButton", "click MainMenu.questsButton", "click QuestMenu.questPanels[0].button" };
+			foreach (bool signedIn in new[] { true, false })
+			{
+				using (HostRun p = Player())
+				{
+					p.SetPref("Quests.data1", "9 3 3 15 3");
+					p.SetPref("Quests.data2", "7 0 2 20 0");
+					if (!signedIn)
+					{
+						p.SetPref("SocialManager.loginFailed", 1);
+					}
+					string o = p.Run(play);
+
+					Assert.Contains("TalriNixSDK achievements window: Amazon", o);
+					// The 15 credits claimed complete the credits quest: FirstQuest (2) reaches 100 %.
+					Assert.Equal(signedIn, Regex.IsMatch(o, "achievements synced: Amazon .* 2=100 "));
+					Assert.Equal(signedIn, o.Contains("achievements synced"));
+				}
+			}
+		}
+	}
+}
