@@ -3,7 +3,7 @@ using DG.Tweening;
 using UnityEngine.UI;
 using UnityEngine;
     
-public class SpeedUpButton : AlvoRo.ButtonFeedback{
+public class SpeedUpButton : AlvoRo.Client.ButtonFeedback{
 
 	public Text text;
 

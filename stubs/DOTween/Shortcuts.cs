@@ -110,5 +110,10 @@ namespace DG.Tweening
 			return Lerps.Make(target, () => target.color, v => target.color = v, endValue, duration, Lerps.OfColor);
 		}
 
+		public static Tweener DOPunchAnchorPos(this RectTransform target, Vector2 punch, float duration, int vibrato = 10, float elasticity = 1f, bool snapping = false)
+		{
+			return Lerps.Make(target, () => target.anchoredPosition, v => target.anchoredPosition = v, punch, duration, (s, p, f) => s + p * Lerps.Swing(f, vibrato)).SetEase(Ease.Linear);
+		}
+
 	}
 }

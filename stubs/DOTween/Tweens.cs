@@ -18,6 +18,7 @@ namespace DG.Tweening
 		OutQuad,
 		InOutQuad,
 		OutCubic,
+		InOutElastic,
 	}
 
 	public enum LoopType
@@ -178,6 +179,12 @@ namespace DG.Tweening
 				case Ease.Linear: return t;
 				case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : -1f + (4f - 2f * t) * t;
 				case Ease.OutCubic: return (t - 1f) * (t - 1f) * (t - 1f) + 1f;
+				// Swings around the start, then around the end (period 0.45).
+				case Ease.InOutElastic:
+				{
+					float wave = Mathf.Sin((20f * t - 11.125f) * 2f * Mathf.PI / 4.5f) / 2f;
+					return t < 0.5f ? -(float)Math.Pow(2.0, 20f * t - 10f) * wave : (float)Math.Pow(2.0, 10f - 20f * t) * wave + 1f;
+				}
 				default: return -t * (t - 2f);
 			}
 		}

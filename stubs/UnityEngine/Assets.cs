@@ -1,6 +1,6 @@
-// Stands in for the Unity engine's art, sound and camera types (Sprite, AudioClip, AudioSource, ParticleSystem,
-// Camera, Canvas, CanvasGroup, GUILayout, RectTransformUtility): placeholders that keep what is set and carry no
-// data.
+// Stands in for the Unity engine's art, sound and camera types (Sprite, AudioClip, AudioSource, Shader, Material,
+// Renderer, ParticleSystem, Camera, Canvas, CanvasGroup, GUILayout, RectTransformUtility): placeholders that keep
+// what is set and carry no data.
 using System;
 
 namespace UnityEngine
@@ -85,6 +85,21 @@ namespace UnityEngine
 
 		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
+	}
+
+	// A blank placeholder, as loaded from Resources.
+	public sealed class Shader : Object { }
+
+	// Draws nothing.
+	public sealed class Material : Object
+	{
+		public Material(Shader shader) { }
+	}
+
+	// Draws nothing; keeps its sorting layer.
+	public class Renderer : Component
+	{
+		public string sortingLayerName { get; set; } = "Default";
 	}
 
 	// Emits nothing; keeps whether it is playing.

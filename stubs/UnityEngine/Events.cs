@@ -20,6 +20,8 @@ namespace UnityEngine.Events
 
 		public void RemoveListener(UnityAction call) { calls.RemoveAll(c => c.Equals(call)); }
 
+		public void RemoveAllListeners() { calls.Clear(); }
+
 		public void Invoke()
 		{
 			foreach (UnityAction call in calls.ToArray())

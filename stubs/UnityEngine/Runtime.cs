@@ -60,6 +60,8 @@ namespace UnityEngine
 	{
 		public TouchPhase phase { get; set; }
 		public Vector2 deltaPosition { get; set; }
+		public float pressure { get; set; }
+		public float maximumPossiblePressure { get; set; }
 	}
 
 	public static class Input
@@ -122,6 +124,7 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get { return mousePos; } }
 		public static int touchCount { get { return 0; } }
+		public static bool touchPressureSupported { get { return false; } }
 
 		public static bool GetKey(KeyCode key) { return keys.held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keys.down.Contains(key); }

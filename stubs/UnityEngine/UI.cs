@@ -17,6 +17,8 @@ namespace UnityEngine.UI
 
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 		public bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
+		// Null stands for the default UI material.
+		public virtual Material material { get; set; }
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
 
 		public virtual void SetNativeSize() { }
@@ -113,6 +115,17 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerDown(PointerEventData eventData) { }
 		public virtual void OnPointerUp(PointerEventData eventData) { }
+		public virtual void OnPointerEnter(PointerEventData eventData) { }
+		public virtual void OnPointerExit(PointerEventData eventData) { }
+
+		protected enum SelectionState
+		{
+			Normal,
+			Pressed,
+		}
+
+		// Nothing is drawn, so there is no colour or sprite to change.
+		protected virtual void DoStateTransition(SelectionState state, bool instant) { }
 	}
 
 	public class Button : Selectable, IPointerClickHandler

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AlvoRo;
+using AlvoRo.BusinessLogic;
 using UnityEngine;
 
 namespace AlvoRo

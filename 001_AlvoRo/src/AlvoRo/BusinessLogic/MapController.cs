@@ -304,12 +304,6 @@ namespace AlvoRo.BusinessLogic
                             raidData.CurrentAvatar.MaxHealth);
 
                     }
-                    // Only credit items add to the money gathered in the raid.
-                    if (kind == IngameItem.ItKind.Credits)
-                    {
-                        raidData.IncreaseMoneyGathered(Singleton<Items>.Instance.GetMoneyValue(itemType));
-                    }
-
                     raidData.IncreaseRoomsExplored();
                     this.Model.Content.MakeRoomEmpty(roomId);
                     this.Model.Splitter.OpenNearby(roomId);

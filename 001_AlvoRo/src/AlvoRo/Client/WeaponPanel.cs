@@ -64,6 +64,7 @@ namespace AlvoRo.Client
         private List<Weapon> elements;
         private int currentIndex;
         private bool canUseVideoAds;
+        private bool videoAdsRequested;
 
         public void Init(RaidData data)
         {
@@ -172,11 +173,19 @@ namespace AlvoRo.Client
         {
             // Hidden right away so the ad cannot be requested twice.
             reloadVideoAdsButton.gameObject.SetActive(false);
+            videoAdsRequested = true;
             adsManager.ShowVideoAds();
         }
 
         private void OnRewardedVideoShowed()
         {
+            // Other menus show rewarded videos too (second life); only the one asked for here
+            // refills the weapon.
+            if (!videoAdsRequested)
+            {
+                return;
+            }
+            videoAdsRequested = false;
             // Uses up the free video before the reward is raised.
             adsManager.PurchaseFreeVideo(VideoAdType.FreeAmmoVideo);
             OnReloadVideoAdsViewed();

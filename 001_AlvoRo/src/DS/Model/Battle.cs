@@ -354,7 +354,8 @@ namespace AlvoRo.BusinessLogic
         public void RestoreAfterSecondLife()
         {
             raidData.CurrentAvatar.RestoreToxicLevel();
-            raidData.CurrentAvatar.IncreaseHealth(raidData.CurrentAvatar.MaxHealth);
+            // Health is at or below zero here, so the gain is counted from it up to full health.
+            raidData.CurrentAvatar.IncreaseHealth(raidData.CurrentAvatar.MaxHealth - raidData.CurrentAvatar.CurrentHealth);
             OnPlayerHealthUpdated(raidData.CurrentAvatar.CurrentHealth, raidData.CurrentAvatar.MaxHealth, true);
             UpdateWhiteBars();
         }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using DS.Utils;
 using DG.Tweening;
 
 namespace DS.UI

@@ -1,6 +1,6 @@
 using System.Collections;
 using DG.Tweening;
-using GALRALIX.UI;
+using AlvoRo.Client;
 using UnityEngine;
 using UnityEngine.UI;
 
