@@ -52,6 +52,7 @@ namespace Host
 			{ "RaidMenu.startRaidButton", "start" },
 			{ "QuestCompleteNotification.questDesc", "shadow" },
 			{ "BattleViewer.weaponPanel.reloadButton", "weaponPanel.reloadGO" },
+			{ "MapViewer.arsenalButton", "arsenalButtonGO" },
 			{ "LevelCompleteMenu.rewardSlots[0]", "rewardSlotsGroup" },
 			{ "LevelCompleteMenu.rewardSlots[1]", "rewardSlotsGroup" },
 			{ "LevelCompleteMenu.rewardSlots[2]", "rewardSlotsGroup" },
