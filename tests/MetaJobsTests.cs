@@ -2,6 +2,7 @@
 // expedition (J22, J23), quests (J24), local notifications (J27), ads pacing (J28), the exit menu (J29), the hidden
 // debug menu (J30) and achievements (J31). Each test plays a player who has passed the tutorial raid, through the host.
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using AlvoRo;
@@ -194,6 +195,35 @@ namespace Tests
 						Assert.InRange(fyber, 0, o.IndexOf("Chartboost: interstitial shown", StringComparison.Ordinal));
 					}
 				}
+			}
+		}
+
+		[Fact]
+		public void RatePromptOpensOnTheMainMenuAfterTheFourthRaidOfTheSession()
+		{
+			using (HostRun p = Player())
+			{
+				// Only location 3 and the Armored ghoul are unlocked and no second-life video is left today. Seeded as it
+				// starts (after the slot spin), each raid has three Armored ghouls next to the start, who kill the Trooper
+				// in six shots.
+				SetEncrypted<Locations>(p, "Locations.data", "3");
+				SetEncrypted<Monsters>(p, "Monsters.data", "1");
+				p.SetPref("AdsManager.lastSecondLifeVideoPurchased", DateTime.Now.ToBinary().ToString());
+				p.SetPref("AdsManager.videoSecondLifePurchased", 3);
+				string[] raid = new[] { "click MercenariesListViewer.mercIcons[0].button", "click MercenariesListViewer.raidButton", "wait 1.9",
+					"seed 9", "click RaidMenu.startRaidButton", "wait 3.2", "tap Start", "tap Ambush" }.Concat(Enumerable.Repeat("press BattleViewer.panels[0]", 6))
+					.Concat(new[] { "wait 1.8", "click GameOverMenu.continueButton", "wait 0.6", "show" }).ToArray();
+				string output = p.Run(new[] { "click IntroScreen.skipButton" }.Concat(Enumerable.Repeat(raid, 4).SelectMany(r => r))
+					.Concat(new[] { "click RateGameMenu.rateNowButton", "show" }).ToArray());
+				string[] o = output.Split("menu MainMenu");
+
+				// A first launch shows no ads: the prompt waits for the fourth lost raid of the session.
+				Assert.DoesNotContain("menu RateGameMenu", o[3]);
+				Assert.Contains("menu RateGameMenu", o[4]);
+				Assert.Contains("OpenURL: market://details?id=YOUR_APP_ID", o[4]);
+				Assert.DoesNotContain("menu RateGameMenu", o[5]);
+				Assert.Equal("1", p.GetPref("PlayerProfile.GameWasRated"));
+				Assert.DoesNotContain("exception:", output);
 			}
 		}
 
