@@ -72,6 +72,22 @@ namespace Tests
 			return UnityEngine.PlayerPrefs.HasKey(key) ? UnityEngine.PlayerPrefs.GetString(key, UnityEngine.PlayerPrefs.GetInt(key).ToString()) : null;
 		}
 
+		// A value saved encrypted by T, with the password T's own class encrypts with.
+		public static string Enc<T>(string value)
+		{
+			return AlvoRo.B64X.Encrypt(value, Key<T>());
+		}
+
+		public static string Dec<T>(string value)
+		{
+			return AlvoRo.B64X.Decrypt(value, Key<T>());
+		}
+
+		private static string Key<T>()
+		{
+			return (string)typeof(T).GetField("EncriptionPassword", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		}
+
 		public void Dispose()
 		{
 			File.Delete(Prefs);

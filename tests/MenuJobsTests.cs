@@ -2,10 +2,10 @@
 // buttons, choosing a mercenary, perk upgrades, the arsenal, monster info, energy, settings, the chosen language and
 // the credits counter; then the rules they rest on (refusals, limits, branches).
 using System;
-using System.Reflection;
 using AlvoRo;
 using AlvoRo.BusinessLogic;
 using Xunit;
+using static Tests.HostRun;
 
 namespace Tests
 {
@@ -22,22 +22,6 @@ namespace Tests
 			player.SetPref("Tutorial1.passed", 1);
 			player.SetPref("DailyRewards.data1", DateTime.Now.ToBinary().ToString());
 			return player;
-		}
-
-		// The value saved encrypted by T, with T's own key.
-		private static string Enc<T>(string value)
-		{
-			return B64X.Encrypt(value, Key<T>());
-		}
-
-		private static string Dec<T>(string value)
-		{
-			return B64X.Decrypt(value, Key<T>());
-		}
-
-		private static string Key<T>()
-		{
-			return (string)typeof(T).GetField("EncriptionPassword", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 		}
 
 		// The output of each `show` (the main menu is open in all of them): [1] is the first.

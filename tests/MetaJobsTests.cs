@@ -3,11 +3,11 @@
 // debug menu (J30) and achievements (J31). Each test plays a player who has passed the tutorial raid, through the host.
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using AlvoRo;
 using AlvoRo.BusinessLogic;
 using Xunit;
+using static Tests.HostRun;
 
 namespace Tests
 {
@@ -25,21 +25,15 @@ namespace Tests
 			return p;
 		}
 
-		// The password that the owning class encrypts its saved values with.
-		private static string Key<T>()
-		{
-			return (string)typeof(T).GetField("EncriptionPassword", BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue();
-		}
-
 		private static void SetEncrypted<T>(HostRun p, string key, string value)
 		{
-			p.SetPref(key, B64X.Encrypt(value, Key<T>()));
+			p.SetPref(key, Enc<T>(value));
 		}
 
 		private static string GetEncrypted<T>(HostRun p, string key)
 		{
 			string value = p.GetPref(key);
-			return value == null ? null : B64X.Decrypt(value, Key<T>());
+			return value == null ? null : Dec<T>(value);
 		}
 
 		[Fact]

@@ -4,10 +4,10 @@
 // the expected rooms, shots and rewards below are the ones that the seed makes.
 using System;
 using System.Linq;
-using System.Reflection;
 using AlvoRo;
 using AlvoRo.BusinessLogic;
 using Xunit;
+using static Tests.HostRun;
 
 namespace Tests
 {
@@ -56,21 +56,6 @@ namespace Tests
 		private static string[] Repeat(string command, int times)
 		{
 			return Enumerable.Repeat(command, times).ToArray();
-		}
-
-		private static string Enc<T>(string value)
-		{
-			return B64X.Encrypt(value, Key<T>());
-		}
-
-		private static string Dec<T>(string value)
-		{
-			return B64X.Decrypt(value, Key<T>());
-		}
-
-		private static string Key<T>()
-		{
-			return (string)typeof(T).GetField("EncriptionPassword", BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue();
 		}
 
 		// The output of each `show` whose first open screen is this one: [1] is the first.
