@@ -1,12 +1,15 @@
 // Stands in for the TalriNix native library (the device side of the TalriNix SDK) as 002_TalriNixSDK's
-// ProfileManager and TalriNixSDK.API call it. It keeps what the device keeps (the game profiles, the
-// signed-in networks, the app's store listing) and reaches no server: sign-in answers as a local player
-// with no credentials, server content (scores, friends, social data, saves, offers) is empty, and every
-// purchase fails unpaid unless a test sets TestPurchasesSucceed. Answers come at once, through the
-// callbacks that ProfileManager.registerCallbacks registered.
+// ProfileManager and TalriNixSDK.API call it. It keeps what the device keeps (the game profiles and the
+// active one, in the PlayerPrefs file; the signed-in networks, the app's store listing) and reaches no
+// server: sign-in answers as a local player with no credentials, achievements are kept in the PlayerPrefs
+// file as the game service would keep them, other server content (scores, friends, social data, saves,
+// offers) is empty, and every purchase fails unpaid unless a test sets TestPurchasesSucceed. Answers come
+// at once, through the callbacks that ProfileManager.registerCallbacks registered.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using System.Text.Json;
+using UnityEngine;
 
 namespace TalriNix.SDK
 {
@@ -37,7 +40,11 @@ namespace TalriNix.SDK
 		private const string ProductPrice = "0.99 USD";
 		private static readonly int[] productCounts = new int[productSkus.Length];
 
-		private static readonly List<string> profiles = new List<string>();
+		private const string ProfilesKey = "TalriNix.profiles";
+		private const string ActiveProfileKey = "TalriNix.activeProfile";
+		private const string AchievementKey = "TalriNix.achievement.";
+
+		private static List<string> profiles;
 		private static int activeProfile = -1;
 		private static readonly HashSet<int> loginedNetworks = new HashSet<int>();
 
@@ -53,6 +60,33 @@ namespace TalriNix.SDK
 		public static bool Available()
 		{
 			return true;
+		}
+
+		// The profiles and the active index are read from the PlayerPrefs file at first use, and written
+		// to it whenever the active index is set.
+		private static void LoadProfiles()
+		{
+			if (profiles != null)
+				return;
+			profiles = JsonSerializer.Deserialize<List<string>>(PlayerPrefs.GetString(ProfilesKey, "[]"));
+			activeProfile = PlayerPrefs.GetInt(ActiveProfileKey, -1);
+		}
+
+		private static void SaveProfiles()
+		{
+			PlayerPrefs.SetString(ProfilesKey, JsonSerializer.Serialize(profiles));
+			PlayerPrefs.SetInt(ActiveProfileKey, activeProfile);
+		}
+
+		private static List<string> Profiles
+		{
+			get { LoadProfiles(); return profiles; }
+		}
+
+		private static int ActiveProfile
+		{
+			get { LoadProfiles(); return activeProfile; }
+			set { activeProfile = value; SaveProfiles(); }
 		}
 
 		// Callbacks
@@ -134,51 +168,52 @@ namespace TalriNix.SDK
 		/// </summary>
 		public static int profileNewProfile(string name)
 		{
-			if (profiles.Contains(name))
+			if (Profiles.Contains(name))
 				return -1;
-			profiles.Add(name);
-			activeProfile = profiles.Count - 1;
-			return activeProfile;
+			Profiles.Add(name);
+			ActiveProfile = Profiles.Count - 1;
+			return ActiveProfile;
 		}
 
 		public static bool profileNameExists(IntPtr name)
 		{
-			return profiles.Contains(Marshal.PtrToStringUTF8(name));
+			return Profiles.Contains(Marshal.PtrToStringUTF8(name));
 		}
 
 		public static int profileGetIndexByName(IntPtr name)
 		{
-			return profiles.IndexOf(Marshal.PtrToStringUTF8(name));
+			return Profiles.IndexOf(Marshal.PtrToStringUTF8(name));
 		}
 
 		public static bool profileActivateProfile(int index)
 		{
-			if (index < 0 || index >= profiles.Count)
+			if (index < 0 || index >= Profiles.Count)
 				return false;
-			activeProfile = index;
+			ActiveProfile = index;
 			return true;
 		}
 
 		public static int profileGetActiveProfileIndex()
 		{
-			return activeProfile;
+			return ActiveProfile;
 		}
 
 		public static int profileGetProfileQty()
 		{
-			return profiles.Count;
+			return Profiles.Count;
 		}
 
 		public static string profileGetNameByIndex(int index)
 		{
-			return index >= 0 && index < profiles.Count ? profiles[index] : null;
+			return index >= 0 && index < Profiles.Count ? Profiles[index] : null;
 		}
 
 		public static bool profileRenameActiveProfile(string name)
 		{
-			if (activeProfile < 0 || profiles.Contains(name))
+			if (ActiveProfile < 0 || Profiles.Contains(name))
 				return false;
-			profiles[activeProfile] = name;
+			Profiles[ActiveProfile] = name;
+			SaveProfiles();
 			return true;
 		}
 
@@ -187,18 +222,18 @@ namespace TalriNix.SDK
 		/// </summary>
 		public static int profileActivateNext()
 		{
-			if (profiles.Count == 0)
+			if (Profiles.Count == 0)
 				return -1;
-			activeProfile = (activeProfile + 1) % profiles.Count;
-			return activeProfile;
+			ActiveProfile = (ActiveProfile + 1) % Profiles.Count;
+			return ActiveProfile;
 		}
 
 		public static int profileActivatePrev()
 		{
-			if (profiles.Count == 0)
+			if (Profiles.Count == 0)
 				return -1;
-			activeProfile = activeProfile <= 0 ? profiles.Count - 1 : activeProfile - 1;
-			return activeProfile;
+			ActiveProfile = ActiveProfile <= 0 ? Profiles.Count - 1 : ActiveProfile - 1;
+			return ActiveProfile;
 		}
 
 		/// <summary>
@@ -206,10 +241,10 @@ namespace TalriNix.SDK
 		/// </summary>
 		public static int profileDeleteProfile()
 		{
-			if (activeProfile < 0)
+			if (ActiveProfile < 0)
 				return -1;
-			profiles.RemoveAt(activeProfile);
-			activeProfile = profiles.Count > 0 ? 0 : -1;
+			Profiles.RemoveAt(ActiveProfile);
+			ActiveProfile = Profiles.Count > 0 ? 0 : -1;
 			return 0;
 		}
 
@@ -271,7 +306,7 @@ namespace TalriNix.SDK
 		{
 			if (friendListCallback == null)
 				return;
-			IntPtr name = Marshal.StringToCoTaskMemUTF8(activeProfile >= 0 ? profiles[activeProfile] : string.Empty);
+			IntPtr name = Marshal.StringToCoTaskMemUTF8(ActiveProfile >= 0 ? Profiles[ActiveProfile] : string.Empty);
 			IntPtr empty = Marshal.StringToCoTaskMemUTF8(string.Empty);
 			friendListCallback(name, empty, empty, empty);
 			Marshal.FreeCoTaskMem(name);
@@ -292,14 +327,22 @@ namespace TalriNix.SDK
 		}
 
 		/// <summary>
-		/// With no server to merge with, the table that was sent comes back as it is.
+		/// Keeps, per network, the highest value sent for each achievement, and answers with the kept table.
 		/// </summary>
 		public static void profileSyncAchievements(int network, int[] ids, int[] values)
 		{
+			int[] kept = new int[ids.Length];
+			for (int i = 0; i < ids.Length; i++)
+			{
+				string key = AchievementKey + network + "." + ids[i];
+				int stored = PlayerPrefs.GetInt(key, 0);
+				kept[i] = Math.Max(values[i], stored);
+				if (kept[i] != stored) PlayerPrefs.SetInt(key, kept[i]);
+			}
 			if (syncAchievementsCallback == null)
 				return;
 			IntPtr idsPtr = AllocInts(ids);
-			IntPtr valuesPtr = AllocInts(values);
+			IntPtr valuesPtr = AllocInts(kept);
 			syncAchievementsCallback(ResultOk, idsPtr, valuesPtr, ids.Length);
 			Marshal.FreeHGlobal(idsPtr);
 			Marshal.FreeHGlobal(valuesPtr);

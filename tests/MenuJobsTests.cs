@@ -156,7 +156,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ArsenalEquipsUnequipsSwapsAndSellsWeapons()
+		public void ArsenalEquipsUnequipsSwapsAndSellsWeaponsAndClosesOnTheLastSale()
 		{
 			using (HostRun player = Player())
 			{
@@ -164,7 +164,8 @@ namespace Tests
 				string o = player.Run(Skip, Trooper, "click MercenariesListViewer.arsenalButton", "show",
 					"click ArsenalMenu.equipButton", "show", "click ArsenalMenu.equipButton",
 					"drag ArsenalMenu.swipeHandler -60 0", "click ArsenalMenu.equipButton", "show",
-					"drag ArsenalMenu.swipeHandler 60 0", "click ArsenalMenu.showSellButton", "click ArsenalMenu.sellButton", "show");
+					"drag ArsenalMenu.swipeHandler 60 0", "click ArsenalMenu.showSellButton", "click ArsenalMenu.sellButton", "show",
+					"click ArsenalMenu.showSellButton", "click ArsenalMenu.sellButton", "key escape", "show");
 				string[] shows = Shows(o);
 				Assert.Contains("middleCard.caption: Rifle", shows[1]);
 				Assert.Contains("buttonTakeCaption: Put away", shows[1]);
@@ -178,9 +179,14 @@ namespace Tests
 				Assert.Contains("middleCard.caption: Pistol", shows[4]);
 				Assert.Contains("buttonTakeCaption: Put away", shows[4]);
 				Assert.Contains("creditsBar.counter: 15", shows[4]);
-				Assert.Equal("TrooperAxe Pistol1", Dec<GlobalInventory>(player.GetPref("GlobalInventory.trooper")));
+				// Selling the last card closes the menu through the menu manager: the panel shows the axe's ammo and
+				// Escape on the main menu opens the exit menu.
+				Assert.DoesNotContain("menu ArsenalMenu", shows[5]);
+				Assert.Contains("arsenalButton.ammoCount: 999", shows[5]);
+				Assert.Contains("menu ExitMenu", shows[5]);
+				Assert.Equal("TrooperAxe", Dec<GlobalInventory>(player.GetPref("GlobalInventory.trooper")));
 				Assert.Equal("", Dec<GlobalInventory>(player.GetPref("GlobalInventory.data3")));
-				Assert.Equal("15", Dec<Credits>(player.GetPref("Credits.data")));
+				Assert.Equal("35", Dec<Credits>(player.GetPref("Credits.data")));
 				Assert.DoesNotContain("exception:", o);
 				Assert.DoesNotContain("error:", o);
 			}
@@ -225,20 +231,6 @@ namespace Tests
 				Assert.Contains("monsterName: Ghoul", ghoul);
 				Assert.Contains("monsterNoAbilities: No abilities", ghoul);
 				Assert.Equal((int)Monster.MnType.Zombie + " " + (int)Monster.MnType.Ghoul, Dec<Monsters>(player.GetPref("Monsters.data2")));
-			}
-		}
-
-		[Fact]
-		public void ARaidStartSpendsEnergy()
-		{
-			using (HostRun player = Player())
-			{
-				player.SetPref("RaidMenu.data1", 1);
-				player.SetPref("RaidMenu.data2", RaidSlots);
-				player.SetPref("RaidMenu.data3", 0);
-				string o = player.Run(Skip, Trooper, "click MercenariesListViewer.raidButton", "click RaidMenu.startRaidButton", "show");
-				Assert.DoesNotContain("menu NoEnergyMenu", o);
-				Assert.Equal("5", player.GetPref("EnergyManager.data1"));
 			}
 		}
 

@@ -108,7 +108,7 @@ namespace Tests
 					"click SpaceshipMenu.takeRewardButton", "show").Split("menu MainMenu");
 
 				// A level 1 trip lasts 10 s (config spaceship table); exploring again while away is ignored.
-				Assert.Matches(@"spaceshipIcon\.timer: 00:(09|10)", o[1]);
+				Assert.Matches(@"spaceshipIcon\.bar\.timer: 00:(09|10)", o[1]);
 				Assert.Single(Regex.Matches(string.Join("", o), "send \\d+ in 00:00:\\d+: AlvoRo \\| The spaceship is back"));
 				Assert.Contains("spaceshipIcon.spaceshipTakeRewardButton [button]", o[2]);
 				Assert.StartsWith("Normal ", GetEncrypted<Spaceship>(p, "Spaceship.data3"));
@@ -131,7 +131,7 @@ namespace Tests
 
 				Assert.Contains("questPanels[0].questDesc: Gather 3 ammo", o);
 				Assert.Contains("questPanels[0].rewardValue: 15", o);
-				Assert.Contains("questPanels[1].progressText: 0/1", o);
+				Assert.Contains("questPanels[1].progress.progressText: 0/1", o);
 				// A quest still in progress cannot be claimed.
 				Assert.Contains("error: QuestMenu.questPanels[1].button is not interactable", o);
 				Assert.Equal("15", GetEncrypted<Credits>(p, "Credits.data"));
@@ -163,20 +163,25 @@ namespace Tests
 		}
 
 		[Fact]
-		public void InterstitialsShowFromTheThirdLaunchAlternatingNetworks()
+		public void InterstitialsShowFromTheThirdLaunchAlternatingNetworksUntilAPurchaseLocksThem()
 		{
 			string[] take = { "click IntroScreen.skipButton", "click DailyRewardMenu.takeRewardButton",
 				"click MainMenu.spaceshipIcon.spaceshipTakeRewardButton", "click SpaceshipMenu.takeRewardButton", "show" };
-			foreach (int launches in new[] { 0, 2 })
+			foreach ((int launches, bool adsLocked) in new[] { (0, false), (2, false), (2, true) })
 			{
 				using (HostRun p = Player(true))
 				{
-					p.SetPref("PlayerProfile.LaunchCount", launches);
+					p.SetPref("Game.LaunchCount", launches);
+					if (adsLocked)
+					{
+						// As ShopMenu saves a successful purchase.
+						p.SetPref("AdsLocked", 1);
+					}
 					SetEncrypted<Spaceship>(p, "Spaceship.data1", "1");
 					SetEncrypted<Spaceship>(p, "Spaceship.data3", "NeedTakeReward 0 0");
 					string o = p.Run(take);
 
-					if (launches == 0)
+					if (launches == 0 || adsLocked)
 					{
 						Assert.DoesNotContain("Fyber:", o);
 						Assert.DoesNotContain("Chartboost:", o);
@@ -216,7 +221,7 @@ namespace Tests
 				Assert.Contains("menu RateGameMenu", o[4]);
 				Assert.Contains("OpenURL: market://details?id=YOUR_APP_ID", o[4]);
 				Assert.DoesNotContain("menu RateGameMenu", o[5]);
-				Assert.Equal("1", p.GetPref("PlayerProfile.GameWasRated"));
+				Assert.Equal("1", p.GetPref("GameWasRated"));
 				Assert.DoesNotContain("exception:", output);
 			}
 		}
@@ -251,7 +256,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AchievementsSyncOnlyWhenSignedIn()
+		public void AchievementsSyncOnlyWhenSignedInAndLastToTheNextLaunch()
 		{
 			string[] play = { "click IntroScreen.skipButton", "click MainMenu.achievsButton", "click MainMenu.questsButton", "click QuestMenu.questPanels[0].button" };
 			foreach (bool signedIn in new[] { true, false })
@@ -270,6 +275,13 @@ namespace Tests
 					// The 15 credits claimed complete the credits quest: FirstQuest (2) reaches 100 %.
 					Assert.Equal(signedIn, Regex.IsMatch(o, "achievements synced: Amazon .* 2=100 "));
 					Assert.Equal(signedIn, o.Contains("achievements synced"));
+					if (signedIn)
+					{
+						// The service keeps the progress: at the next launch its answer to the first sync restores it.
+						p.SetPref("Quests.data1", "9 3 3 15 3");
+						p.Run(play);
+						Assert.Matches("(^| )2_100( |$)", p.GetPref("AchievManager.data1"));
+					}
 				}
 			}
 		}

@@ -47,22 +47,28 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ProfileButtonsCreateActivateRenameAndDelete()
+		public void ProfileButtonsCreateActivateRenameAndDeleteAndTheProfilesLastToTheNextStart()
 		{
-			string o = Run("profile", "Profile.NewProfile", "Profile.GetProfileQty", "Profile.ActivateNextProfile", "Profile.ActivatePrevProfile",
+			using (HostRun sample = new HostRun())
+			{
+				string o = Run(sample, "profile", "Profile.NewProfile", "Profile.GetProfileQty", "Profile.ActivateNextProfile", "Profile.ActivatePrevProfile",
 				"Profile.ActivateProfile", "Profile.GetIndexByProfileName", "Profile.RenameActiveProfile", "Profile.GetProfileNameByIndex",
 				"Profile.DeleteProfile", "Profile.GetProfileQty", "Profile.ProfileNameExists");
-			Assert.Contains("createProfile() return 1\n", o);
-			Assert.Contains("profileGetProfileQty() return 2\n", o);
-			Assert.Contains("ActivateNextProfile() return 0\n", o);
-			Assert.Contains("ActivatePrevProfile() return 1\n", o);
-			Assert.Contains("ActivateProfile() return True\n", o);
-			Assert.Contains("getProfileIndexByName() return 0\n", o);
-			Assert.Contains("RenameActiveProfile() return True\n", o);
-			Assert.Contains("getProfileIndexByName() return RenameName\n", o);
-			Assert.Contains("DeleteProfile() return 0\n", o);
-			Assert.Contains("profileGetProfileQty() return 1\n", o);
-			Assert.Contains("profileNameExists() return False\n", o);
+				Assert.Contains("createProfile() return 1\n", o);
+				Assert.Contains("profileGetProfileQty() return 2\n", o);
+				Assert.Contains("ActivateNextProfile() return 0\n", o);
+				Assert.Contains("ActivatePrevProfile() return 1\n", o);
+				Assert.Contains("ActivateProfile() return True\n", o);
+				Assert.Contains("getProfileIndexByName() return 0\n", o);
+				Assert.Contains("RenameActiveProfile() return True\n", o);
+				Assert.Contains("getProfileIndexByName() return RenameName\n", o);
+				Assert.Contains("DeleteProfile() return 0\n", o);
+				Assert.Contains("profileGetProfileQty() return 1\n", o);
+				Assert.Contains("profileNameExists() return False\n", o);
+
+				// The profile left (TestProfile0) is still there at the next start, beside the default one that init creates.
+				Assert.Contains("profileGetProfileQty() return 2\n", Run(sample, "profile", "Profile.GetProfileQty"));
+			}
 		}
 
 		[Fact]
@@ -106,10 +112,13 @@ namespace Tests
 		}
 
 		[Fact]
-		public void BannersStopAndPlayWithNothingToShow()
+		public void BannersPrintWhenShownAndWhenOneThatPlaysIsStopped()
 		{
-			string o = Run("banners", "Baners.HCSmall", "Baners.HCSmall", "Baners.HCFull", "Baners.HCFull", "show");
+			string o = Run("banners", "Baners.HCSmall", "Baners.HCSmall", "Baners.HCSmall", "Baners.HCFull", "Baners.HCFull", "show");
 			Assert.Contains("form banners\n  HCSmall [button]\n  HCFull [button]", o);
+			// The first press stops a banner that does not play: nothing is printed for it.
+			Assert.Contains("TalriNixSDK small banner shown\nTalriNixSDK small banner stopped\nTalriNixSDK full-screen banner shown\n", o);
+			Assert.Equal(1, o.Split("banner stopped").Length - 1);
 		}
 
 		[Fact]
@@ -141,10 +150,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void PromoFindsNoBonusesAndRateMeAndPopUpPrint()
+		public void PromoFindsNoBonusesAndThePromoFormRateMeAndPopUpPrint()
 		{
 			string promo = Run("promo", "Promo.IsBonusesSupported", "Promo.CheckBonuses", "Promo.ShowPromoForm");
 			Assert.Contains("IsBonusesSupported return True\nTalriNixSDK pop-up: \n", promo);
+			Assert.Contains("TalriNixSDK promo-code form\n", promo);
 			string gui = Run("gui", "GUI.ShowRateMe", "GUI.ShowPopUp");
 			Assert.Contains("TalriNixSDK rate-me window\nTalriNixSDK pop-up: window is shown:  True\n", gui);
 			Assert.Contains("TalriNixSDK pop-up: Example PopUp\n", gui);

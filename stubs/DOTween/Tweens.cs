@@ -409,8 +409,6 @@ namespace DG.Tweening
 		}
 
 		public static int Kill(object targetOrId, bool complete = false) { return TweenManager.Kill(t => ReferenceEquals(t.target, targetOrId), complete); }
-
-		public static int KillAll(bool complete = false) { return TweenManager.Kill(t => true, complete); }
 	}
 
 	public static class DOVirtual
@@ -458,7 +456,6 @@ namespace DG.Tweening
 		public static T Pause<T>(this T t) where T : Tween { t.playing = false; return t; }
 		public static T Play<T>(this T t) where T : Tween { t.playing = t.active; return t; }
 		public static bool IsActive(this Tween t) { return t.active; }
-		public static bool IsPlaying(this Tween t) { return t.active && t.playing && !t.complete; }
 
 		// Back to the start (the delay included unless told otherwise) and playing.
 		public static void Restart(this Tween t, bool includeDelay = true, float changeDelayTo = -1f)

@@ -35,15 +35,12 @@ namespace UnityEngine
 		private AudioClip m_Clip;
 		[SerializeField]
 		private float m_Volume = 1f;
-		[SerializeField]
-		private bool m_Mute;
 		private bool playing;
 		private float startTime;
 		private float pausedTime;
 
 		public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
 		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-		public bool mute { get { return m_Mute; } set { m_Mute = value; } }
 
 		private float Elapsed { get { return playing ? Time.unscaledTime - startTime : pausedTime; } }
 
@@ -82,9 +79,6 @@ namespace UnityEngine
 			playing = false;
 			pausedTime = 0f;
 		}
-
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
 	// A blank placeholder, as loaded from Resources.
@@ -110,7 +104,6 @@ namespace UnityEngine
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
 		public void Clear() { }
-		public void Emit(int count) { }
 	}
 
 	// The screen and the world share coordinates: the conversions give back the point they are given.
@@ -134,7 +127,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }
-		public Vector3 WorldToScreenPoint(Vector3 position) { return position; }
 	}
 
 	public sealed class Canvas : Behaviour { }

@@ -20,7 +20,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -72,9 +71,6 @@ namespace UnityEngine
 		private static float Divide(float a, float b) { return b == 0f ? 0f : a / b; }
 
 		public Transform parent { get { return parentTr; } set { SetParent(value, true); } }
-		public int childCount { get { return children.Count; } }
-
-		public Transform GetChild(int index) { return children[index]; }
 
 		public void SetParent(Transform parent) { SetParent(parent, true); }
 
@@ -247,9 +243,5 @@ namespace UnityEngine
 			IEnumerator routine = (IEnumerator)method.Invoke(this, value == null ? null : new object[] { value });
 			return Coroutines.Start(this, routine, methodName);
 		}
-
-		public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.methodName == methodName); }
-		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
-		public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
 	}
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
 		internal static readonly List<AsyncOperation> pendingLoads = new List<AsyncOperation>();
-		internal static string activeScene = "";
 		internal static int suspended;
 
 		private sealed class Messages
@@ -340,8 +339,8 @@ namespace UnityEngine
 			}
 		}
 
-		// Scene loads asked for during the frame are done at its end: the roots of the scene (all but those kept by
-		// DontDestroyOnLoad) are destroyed, the host's builder makes the new ones, then they get Awake and OnEnable.
+		// Scene loads asked for during the frame are done at its end: the roots of the scene are destroyed, the host's
+		// builder makes the new ones, then they get Awake and OnEnable.
 		internal static void ProcessLoads()
 		{
 			foreach (AsyncOperation op in pendingLoads.ToArray())
@@ -364,12 +363,8 @@ namespace UnityEngine
 			{
 				foreach (GameObject root in roots.ToArray())
 				{
-					if (!root.dontDestroyOnLoad)
-					{
-						DestroyNow(root);
-					}
+					DestroyNow(root);
 				}
-				activeScene = name;
 			}
 			Build(Player.SceneBuilders[name]);
 		}

@@ -10,7 +10,6 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		internal Transform tr;
 		internal bool isActive = true;
-		internal bool dontDestroyOnLoad;
 
 		public string tag = "Untagged";
 
@@ -115,22 +114,6 @@ namespace UnityEngine
 			List<T> result = new List<T>();
 			Collect(this, result, true, includeInactive);
 			return result.ToArray();
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = tr; t != null; t = t.parentTr)
-			{
-				if (t.owner.activeInHierarchy)
-				{
-					Component c = t.owner.GetComponent(typeof(T));
-					if (c != null)
-					{
-						return (T)(object)c;
-					}
-				}
-			}
-			return default(T);
 		}
 
 		private static void Collect<T>(GameObject go, List<T> result, bool recurse, bool includeInactive)

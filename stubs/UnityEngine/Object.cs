@@ -1,5 +1,5 @@
 // Stands in for the Unity engine's UnityEngine.Object (names, Unity-style null of destroyed objects, Instantiate,
-// Destroy, DontDestroyOnLoad, FindObjectOfType<T>) and the attributes that scripts put on their fields and classes.
+// Destroy, FindObjectOfType<T>) and the attributes that scripts put on their fields and classes.
 using System;
 using System.Collections.Generic;
 
@@ -65,23 +65,6 @@ namespace UnityEngine
 				return;
 			}
 			Engine.pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + Math.Max(0f, t)));
-		}
-
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-
-		public static void DontDestroyOnLoad(Object target)
-		{
-			GameObject go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
-			if (IsNull(go))
-			{
-				return;
-			}
-			if (go.transform.parent != null)
-			{
-				Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
-				return;
-			}
-			go.dontDestroyOnLoad = true;
 		}
 
 		// Finds only objects that are active in the hierarchy, as Unity does.

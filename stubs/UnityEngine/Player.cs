@@ -11,8 +11,8 @@ namespace UnityEngine
 		// Game time added by one frame (before Time.timeScale).
 		public static float FrameTime = 1f / 30f;
 
-		// Builders of the scenes by name: SceneManager.LoadScene(name) destroys the current scene's roots and calls the
-		// builder, which creates the new roots; Awake and OnEnable run after it returns, as after a scene load.
+		// Builders of the scenes by name: SceneManager.LoadSceneAsync(name) destroys the current scene's roots and calls
+		// the builder, which creates the new roots; Awake and OnEnable run after it returns, as after a scene load.
 		public static readonly Dictionary<string, Action> SceneBuilders = new Dictionary<string, Action>();
 
 		// Where Resources.Load reads its files: <ResourcesPath>/<path>.*
@@ -24,10 +24,7 @@ namespace UnityEngine
 		// Exceptions thrown by scripts inside messages, coroutines and tween callbacks (logged and skipped, as in Unity).
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 
-		// When true, Debug.Log* writes nothing.
-		public static bool Silent;
-
-		// The scene's root objects in creation order (DontDestroyOnLoad ones included).
+		// The scene's root objects in creation order.
 		public static IEnumerable<GameObject> RootObjects { get { return Engine.roots.ToArray(); } }
 
 		public static Vector3 MousePosition { get { return Input.mousePos; } set { Input.mousePos = value; } }
@@ -65,7 +62,7 @@ namespace UnityEngine
 		// Runs a builder as a scene load does (Awake and OnEnable once it has returned), without destroying anything.
 		public static void Build(Action builder) { Engine.Build(builder); }
 
-		// A key pressed for one frame: GetKeyDown and GetKey in the next frame, GetKeyUp in the one after.
+		// A key pressed for one frame: GetKeyDown in the next frame.
 		public static void PressKey(KeyCode key) { Input.keys.Press(key); }
 
 		// A key held down (true) or released (false) from the next frame on.
@@ -99,7 +96,6 @@ namespace UnityEngine
 			Engine.behaviours.Clear();
 			Engine.pendingDestroys.Clear();
 			Engine.pendingLoads.Clear();
-			Engine.activeScene = "";
 			Engine.suspended = 0;
 			Coroutines.all.Clear();
 			DG.Tweening.TweenManager.Clear();

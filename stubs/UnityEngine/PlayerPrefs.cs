@@ -1,4 +1,4 @@
-// Stands in for the Unity engine's UnityEngine.PlayerPrefs: ints, floats and strings by key, kept in a JSON file
+// Stands in for the Unity engine's UnityEngine.PlayerPrefs: ints and strings by key, kept in a JSON file
 // between runs. The file is PlayerPrefs.FilePath (default: $ALVORO_PREFS, else playerprefs.json in the current
 // directory); it is read at first use and written on every change.
 using System;
@@ -93,12 +93,9 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 		public static int GetInt(string key) { return Get(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-		public static float GetFloat(string key) { return Get(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
 		public static string GetString(string key) { return Get(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }

@@ -18,7 +18,6 @@ namespace UnityEngine
 		public static int frameCount { get; internal set; }
 		// One fixed step per frame.
 		public static float fixedTime { get { return time; } }
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
 
 		public static float timeScale
 		{
@@ -126,12 +125,9 @@ namespace UnityEngine
 		public static int touchCount { get { return 0; } }
 		public static bool touchPressureSupported { get { return false; } }
 
-		public static bool GetKey(KeyCode key) { return keys.held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keys.down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return keys.up.Contains(key); }
 		public static bool GetMouseButton(int button) { return buttons.held.Contains(button); }
 		public static bool GetMouseButtonDown(int button) { return buttons.down.Contains(button); }
-		public static bool GetMouseButtonUp(int button) { return buttons.up.Contains(button); }
 
 		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
 
@@ -149,19 +145,15 @@ namespace UnityEngine
 		}
 	}
 
-	// Writes to stderr with the level in front, so that stdout stays the player's view; Player.Silent turns it off.
+	// Writes to stderr with the level in front, so that stdout stays the player's view.
 	public static class Debug
 	{
 		private static void Write(string level, object message)
 		{
-			if (!Player.Silent)
-			{
-				Console.Error.WriteLine(level + ": " + message);
-			}
+			Console.Error.WriteLine(level + ": " + message);
 		}
 
 		public static void Log(object message) { Write("Log", message); }
-		public static void LogFormat(string format, params object[] args) { Write("Log", string.Format(format, args)); }
 		public static void LogWarning(object message) { Write("Warning", message); }
 		public static void LogError(object message) { Write("Error", message); }
 		public static void LogError(object message, Object context) { Write("Error", message); }

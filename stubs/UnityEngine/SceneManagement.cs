@@ -1,4 +1,4 @@
-// Stands in for the Unity engine's UnityEngine.SceneManagement (SceneManager, Scene, LoadSceneMode), its
+// Stands in for the Unity engine's UnityEngine.SceneManagement (SceneManager, LoadSceneMode), its
 // UnityEngine.AsyncOperation, and the namespace UnityEngine.SocialPlatforms. There are no scene files: loading a
 // scene runs the builder that the host registered under its name in Player.SceneBuilders.
 namespace UnityEngine
@@ -24,17 +24,8 @@ namespace UnityEngine.SceneManagement
 		Additive,
 	}
 
-	public struct Scene
-	{
-		public string name { get; internal set; }
-	}
-
 	public static class SceneManager
 	{
-		public static Scene GetActiveScene() { return new Scene { name = Engine.activeScene }; }
-
-		public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)

@@ -52,11 +52,8 @@ namespace UnityEngine.UI
 	{
 		[SerializeField]
 		private string m_Text = "";
-		[SerializeField]
-		private int m_FontSize = 14;
 
 		public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
 	}
 
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler

@@ -1,10 +1,11 @@
+using System;
 using System.Collections.Generic;
 
 namespace TalriNixSDK.API
 {
 	/// <summary>
 	/// Promo bonuses and codes, which the server gives and checks. It is never called: a check finds no
-	/// bonuses, and the promo-code form is not shown.
+	/// bonuses, and the promo-code form is printed to stdout as one line.
 	/// </summary>
 	public static class Promo
 	{
@@ -29,6 +30,7 @@ namespace TalriNixSDK.API
 
 		public static void ShowPromocodeForm()
 		{
+			Console.WriteLine("TalriNixSDK promo-code form");
 		}
 	}
 }

@@ -251,11 +251,11 @@ namespace AlvoRo.Client
             
             Credits.Instance.Value += price;
             
-            // With nothing left to show, the menu hides itself, because UpdateWeapons would index
+            // With nothing left to show, the menu closes itself, because UpdateWeapons would index
             // an empty list.
             if (weapons.Count == 0)
             {
-                gameObject.SetActive(false);
+                menuManager.CloseMenu<ArsenalMenu>();
                 return;
             }
                 

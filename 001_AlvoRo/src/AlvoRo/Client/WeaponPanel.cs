@@ -186,6 +186,7 @@ namespace AlvoRo.Client
                 return;
             }
             videoAdsRequested = false;
+            canUseVideoAds = false;
             // Uses up the free video before the reward is raised.
             adsManager.PurchaseFreeVideo(VideoAdType.FreeAmmoVideo);
             OnReloadVideoAdsViewed();

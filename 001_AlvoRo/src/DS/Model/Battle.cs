@@ -312,6 +312,9 @@ namespace AlvoRo.BusinessLogic
                         {
                             SpawnRandomItem();
                         }
+
+                        if (IsBattleEnded())
+                            OnBattleEnded();
                     }
                     else
                         Attack(id);
@@ -660,9 +663,6 @@ namespace AlvoRo.BusinessLogic
             monsters.Remove(monster);
 
             OnCorpseRemoved(monster.Id);
-
-            if (IsBattleEnded())
-                OnBattleEnded();
         }
 
         private void RemoveMonster(MonsterAvatar monster)
