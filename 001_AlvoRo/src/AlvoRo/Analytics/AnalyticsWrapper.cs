@@ -157,9 +157,9 @@ namespace AlvoRo.Analytics
 
 			Dictionary<string, string> analyticsArgs = new Dictionary<string, string>();
 
-			// Formatted with the current culture, so the decimal separator may differ by device
-			// locale.
-			analyticsArgs.Add("af_revenue", convertedprice.ToString());
+			// Formatted with the invariant culture, so the decimal separator is the same on every
+			// device locale.
+			analyticsArgs.Add("af_revenue", convertedprice.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			analyticsArgs.Add("af_currency", currency);
 			analyticsArgs.Add("af_content_id", productId);
 			analyticsArgs.Add("af_quantity",quantity.ToString());
