@@ -77,10 +77,10 @@ namespace AlvoRo
 
             // The bonus appears in green as "damage+bonus" only for a favourite weapon with a
             // nonzero bonus, e.g. 12 and 3 give "12+3".
-            if (currentMercenarie != null && Mercenarie.IsFavoriteWeapon(weapon.Type, currentMercenarie.Type) && currentMercenarie.BonusDamage != 0)
+            if (this.currentMercenarie != null && Mercenarie.IsFavoriteWeapon(weapon.Type, this.currentMercenarie.Type) && this.currentMercenarie.BonusDamage != 0)
             {
 
-                damageBar.Init(weapon.Damage + "+" + currentMercenarie.BonusDamage, new Color(0.72f, 0.97f, 0.09f, 1f));
+                damageBar.Init(weapon.Damage + "+" + this.currentMercenarie.BonusDamage, new Color(0.72f, 0.97f, 0.09f, 1f));
             }
             else
             {
