@@ -15,7 +15,7 @@ namespace AlvoRo
 
         private void Start()
         {
-            var text = cashedText ?? GetComponent<Text>();
+            var text = cashedText != null ? cashedText : GetComponent<Text>();
             if (textKey.Equals(string.Empty))
             {
                 // Must run before the first OnLangChanged, which overwrites the label text used as
@@ -35,7 +35,7 @@ namespace AlvoRo
 
         private void OnLangChanged()
         {
-            var text = cashedText ?? GetComponent<Text>();
+            var text = cashedText != null ? cashedText : GetComponent<Text>();
             var str = Singleton<LocalizationManager>.Instance.Get(textKey);
             // Each "#" becomes a line break.
             if (checkLineBreaks) str = str.Replace("#", "\n");

@@ -12,7 +12,7 @@ public class AutoTranslate : MonoBehaviour
 
 	private void Start ()
 	{
-		Text txt = cashedText ?? GetComponent<Text>();
+		Text txt = cashedText != null ? cashedText : GetComponent<Text>();
 		// The authored text is the lookup key. Keeping it means a later language change translates
 		// from the key, not from already translated text.
 		textKey = txt.text;
@@ -31,7 +31,7 @@ public class AutoTranslate : MonoBehaviour
 
 	void OnLangChanged()
 	{
-			Text txt = cashedText ?? GetComponent<Text>();
+			Text txt = cashedText != null ? cashedText : GetComponent<Text>();
 			txt.text = Singleton<LocalizationManager>.Instance.Get(textKey);
 	}
 }
