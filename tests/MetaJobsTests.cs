@@ -277,6 +277,8 @@ namespace Tests
 					Assert.Equal(signedIn, o.Contains("achievements synced"));
 					if (signedIn)
 					{
+						// The device keeps what the whole percents leave out: the 15 credits are 0.3 % of ToTheRest (10).
+						Assert.Matches("(^| )10_0.3( |$)", p.GetPref("AchievManager.data1"));
 						// The service keeps the progress: at the next launch its answer to the first sync restores it.
 						p.SetPref("Quests.data1", "9 3 3 15 3");
 						p.Run(play);

@@ -205,6 +205,7 @@ namespace AlvoRo.BusinessLogic
 					achievProgress.Add(pair.Key, (int)Math.Floor(pair.Value));
 				}
 			}
+			Save();
 			TalriNixSDK.API.SocialNetwork.ProfileSyncAchievements(SocialManager.Instance.ActualSocialNetwork, achievProgress, false, false);
 		}
 		
@@ -212,7 +213,7 @@ namespace AlvoRo.BusinessLogic
 		{
 			// The reply is used only when it has as many entries as the local table. The server
 			// values then replace achievProgress.
-			if (achievs != null && achievs.Count == achievProgress.Count)
+			if (achievs != null && achievs.Count == achievRealProgress.Count)
 			{
 				achievProgress = achievs;
 
