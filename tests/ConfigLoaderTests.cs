@@ -46,9 +46,9 @@ namespace Tests
 
 				loader.Load();
 
-				// The empty line does not count as the skipped column row; a header that matches no key keeps the last parser.
+				// The empty line does not count as the skipped column row; a header that matches no key selects no parser.
 				Assert.Equal(new[] { "#monsters_doubleshell|GhoulArmored,Ghoul" }, monsters.Rows);
-				Assert.Equal(new[] { "#perks|Health,5", "#unknown|Damage,1" }, perks.Rows);
+				Assert.Equal(new[] { "#perks|Health,5" }, perks.Rows);
 			}
 			finally
 			{

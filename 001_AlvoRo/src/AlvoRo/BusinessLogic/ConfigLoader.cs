@@ -52,11 +52,12 @@ namespace AlvoRo.BusinessLogic
                 if (str[0] == '#')
                 {
                     headParams = str;
+                    currentParser = null;
 
                     foreach(IConfigParser parser in parsers)
                     {
                         // If several keys match one header, the last registered parser wins. A
-                        // header with no match keeps the previous parser.
+                        // header with no match leaves no parser selected.
                         if (str.Contains(parser.TableKey))
                         {
                             isWriting = true;
