@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -96,7 +97,7 @@ namespace AlvoRo.BusinessLogic
 		/// <summary>
 		/// Columns 0-9 are integers. Columns 10-13 hold space-separated "name weight" pairs, stored
 		/// weight first, so "A 0.5 B 0.25" gives (0.5,"A") and (0.25,"B"). An empty column or an
-		/// odd token count throws. Weights are parsed with the current culture.
+		/// odd token count throws. Weights are parsed with the invariant culture.
 		/// </summary>
 		public void ParseLine(string[] parsed, string currentHeader)
 		{
@@ -117,22 +118,22 @@ namespace AlvoRo.BusinessLogic
 			string[] content = parsed[10].Split(' ');
 			for (int i = 0; i < content.Length; i += 2)
 			{
-				levelContent.Add(new Pair<float, string>(Convert.ToSingle(content[i + 1]), content[i]));
+				levelContent.Add(new Pair<float, string>(Convert.ToSingle(content[i + 1], CultureInfo.InvariantCulture), content[i]));
 			}
 			string[] standart = parsed[11].Split(' ');
 			for (int j = 0; j < standart.Length; j += 2)
 			{
-				standartItems.Add(new Pair<float, IngameItem.ItType>(Convert.ToSingle(standart[j + 1]), (IngameItem.ItType)Enum.Parse(typeof(IngameItem.ItType), standart[j])));
+				standartItems.Add(new Pair<float, IngameItem.ItType>(Convert.ToSingle(standart[j + 1], CultureInfo.InvariantCulture), (IngameItem.ItType)Enum.Parse(typeof(IngameItem.ItType), standart[j])));
 			}
 			string[] boss = parsed[12].Split(' ');
 			for (int k = 0; k < boss.Length; k += 2)
 			{
-				bossItems.Add(new Pair<float, IngameItem.ItType>(Convert.ToSingle(boss[k + 1]), (IngameItem.ItType)Enum.Parse(typeof(IngameItem.ItType), boss[k])));
+				bossItems.Add(new Pair<float, IngameItem.ItType>(Convert.ToSingle(boss[k + 1], CultureInfo.InvariantCulture), (IngameItem.ItType)Enum.Parse(typeof(IngameItem.ItType), boss[k])));
 			}
 			string[] line3 = parsed[13].Split(' ');
 			for (int num = 0; num < line3.Length; num += 2)
 			{
-				events.Add(new Pair<float, MapEvent>(Convert.ToSingle(line3[num + 1]), (MapEvent)Enum.Parse(typeof(MapEvent), line3[num])));
+				events.Add(new Pair<float, MapEvent>(Convert.ToSingle(line3[num + 1], CultureInfo.InvariantCulture), (MapEvent)Enum.Parse(typeof(MapEvent), line3[num])));
 			}
 
 			Location location = new Location(id, difuculty, playerMaxHealth, minMonstersSpawn, maxMonstersSpawn, bossAppearence, allowFullAmmo, allowEvents);
