@@ -277,7 +277,7 @@ namespace AlvoRo.BusinessLogic
 
 		private void SpecialAttack()
 		{
-			if (data.CanRessurectAllies)
+			if (data.CanRessurectAllies && GetCorpses().Count > 0)
 			{
 				RessurectAllies();
 				return;
