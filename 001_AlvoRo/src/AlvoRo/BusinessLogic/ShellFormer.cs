@@ -243,8 +243,8 @@ namespace AlvoRo.BusinessLogic
 
         /// <summary>
         /// A candidate fits when each of its non-empty cells lands on an empty cell or an open
-        /// joint slot. Indices are not clamped here, so a placement running off the grid would
-        /// throw.
+        /// joint slot. Indices are not clamped here, so a placement running off the grid does
+        /// not fit.
         /// </summary>
         private bool CanApplyPreset(InsertedPreset insertedPreset, Preset preset, Pair<int, int> insertedJoint, Pair<int, int> presetJoint)
         {
@@ -257,6 +257,9 @@ namespace AlvoRo.BusinessLogic
 
                     int mX = insertedPreset.Position.X + insertedJoint.X - presetJoint.X + y;
                     int mY = insertedPreset.Position.Y + insertedJoint.Y - presetJoint.Y + x;
+
+                    if (mX < 0 || mX >= CanvasWidth || mY < 0 || mY >= CanvasHeight)
+                        return false;
 
                     if (Canvas[mX, mY] != 0 && Canvas[mX, mY] != -1)
                         return false;
