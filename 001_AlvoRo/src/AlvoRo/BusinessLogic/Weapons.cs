@@ -75,7 +75,7 @@ namespace AlvoRo.BusinessLogic
             int sellPrice = System.Convert.ToInt32(parsed[6]);
             // Commas become dots so that a value written as "1,5" still reads as 1.5, at least
             // when the current culture uses a dot as its decimal separator.
-            float hitForceMultiplier = System.Convert.ToSingle(parsed[7].Replace(",", "."));
+            float hitForceMultiplier = System.Convert.ToSingle(parsed[7].Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
             int experience = System.Convert.ToInt32(parsed[8]);
 
             Weapon weapon = new Weapon(type, ammoType, coverType, 
