@@ -97,9 +97,9 @@ namespace AlvoRo
                 if (enabled && interactable)
                 {
                     backupClickEvent.Invoke();
-                    // After a delayed fire onClick is replaced, leaving the stored event as the
-                    // only listener holder.
-                    onClick = new ButtonClickedEvent();
+                    // After a delayed fire onClick is set back to the stored event, so every
+                    // listener stays attached.
+                    onClick = backupClickEvent;
                 }
             }, true)
             .SetTarget(this);
