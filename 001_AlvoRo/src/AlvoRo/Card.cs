@@ -105,6 +105,14 @@ namespace AlvoRo
                 if (total <= 1)
                 { //only 1 card recieved from location panel, make it rare
                     c2.CardRarity = Rarity.Rare;
+                    if (c1 == c2)
+                    {
+                        return 0;
+                    }
+                    if (c1.CardType == CdType.Weapon && Singleton<GlobalInventory>.Instance.getCountByWeaponType(c1.GetWeapon().Type) <= 1)
+                    {
+                        return (int)c2.GetWeapon().Type - (int)c1.GetWeapon().Type;
+                    }
                     return 5;// override normal placing for weapon
                 }
 
@@ -128,10 +136,10 @@ namespace AlvoRo
                 if (m.ExpCurrent == 0 && m.Level == 1)
                 { //merc unlocked
                     c2.CardRarity = Rarity.Rare;
-                    return 9;// override normal placing for merc
+                    return c1 == c2 ? 0 : 9;// override normal placing for merc
                 }
             }
-            return c2.CardType - c1.CardType;
+            return (int)c2.CardType - (int)c1.CardType;
         }
 
         public Mercenarie GetMercenarie()
