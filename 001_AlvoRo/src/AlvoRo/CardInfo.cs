@@ -102,16 +102,21 @@ namespace AlvoRo
 		}
 
         /// <summary>
-        /// Redraws until a mercenary card comes up; recursion never ends if none is valid.
+        /// Draws by weight among the valid mercenary cards; returns null if none is valid.
         /// </summary>
         public CardInfo GetRandomMercenarie(bool isRare)
         { 
-            var card = GetRandomCard(isRare);
-            if (card.Type != "mercenarie") 
+            var mercCards = new System.Collections.Generic.List<Pair<float, CardInfo>>();
+            foreach (CardInfo cardInfo in AllCards)
             {
-                return GetRandomMercenarie(isRare);
+                if (cardInfo.MinLevel > Singleton<PlayerProgressManager>.Instance.CurrentRaidId)
+                    continue;
+                if ((cardInfo.Type == "mercenarie") && IsValidMercCard((Mercenarie.MercType)Enum.Parse(typeof(Mercenarie.MercType), cardInfo.Id)))
+                    mercCards.Add(new Pair<float, CardInfo>(cardInfo.DropChance, cardInfo));
             }
-            return card;
+            if (mercCards.Count == 0)
+                return null;
+            return DropManager<CardInfo>.GenerateDrop(mercCards);
         }
 
         public CardInfo GetMercenarieCardInfoByType(Mercenarie.MercType mType)
@@ -122,8 +127,10 @@ namespace AlvoRo
 					&& (Mercenarie.MercType)Enum.Parse(typeof(Mercenarie.MercType), cardInfo.Id) == mType)
                     return cardInfo;
             }
-            // Falls back to the Trooper card, which loops forever if Trooper is not a valid card
+            // Falls back to the Trooper card; returns null if Trooper is not a valid card
             // either.
+            if (mType == Mercenarie.MercType.Trooper)
+                return null;
             return GetMercenarieCardInfoByType(Mercenarie.MercType.Trooper);
         }
 				
