@@ -40,10 +40,10 @@ namespace AlvoRo.Client
                 DateTime startTime2 = DateTime.Now;
                 while ((DateTime.Now - startTime2).TotalSeconds <= waitTime)
                 {
-                    yield return new WaitForFixedUpdate();
+                    yield return null;
                 }
             }
-            Tweener fadeTween = fade.DOFade(1f, 0.25f);
+            Tweener fadeTween = fade.DOFade(1f, 0.25f).SetUpdate(pause);
             yield return fadeTween.WaitForCompletion();
             // Subscribers swap the scene while the screen is fully covered; the 0.1 s wait
             // afterwards gives them a moment before the fade-out.
@@ -52,9 +52,9 @@ namespace AlvoRo.Client
             DateTime startTime3 = DateTime.Now;
             while ((DateTime.Now - startTime3).TotalSeconds <= waitTime2)
             {
-                yield return new WaitForFixedUpdate();
+                yield return null;
             }
-            fadeTween = fade.DOFade(0f, 0.5f);
+            fadeTween = fade.DOFade(0f, 0.5f).SetUpdate(pause);
             yield return fadeTween.WaitForCompletion();
             menuManager.CloseMenu<LoadingBattleMenu>();
         }
