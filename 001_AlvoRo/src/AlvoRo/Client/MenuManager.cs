@@ -47,17 +47,21 @@ public class MenuManager : MonoBehaviour, IMenuManager
 			return null;
 		}
 
+		if (openedMenus.ContainsKey(type))
+		{
+			return openedMenus[type];
+		}
+
 		var menu = Instantiate(menuPrefab);
         menu.transform.SetParent(menuRoot, false);
         menu.transform.SetAsLastSibling();
-		// Opening a menu type that is already open throws on Add, after the copy has already been
-		// created. Check IsOpenedMenu first.
+		// Opening a menu type that is already open returns the existing copy above, so Add never
+		// sees a duplicate key.
 		openedMenus.Add(type, menu);
 
 		menu.Init(this, blackboard);
-		// Handlers receive the prefab, not the new copy. MenuClosed, by contrast, receives the
-		// opened copy.
-		MenuOpened(menuPrefab);
+		// Handlers receive the new copy, as MenuClosed does with the opened copy.
+		MenuOpened(menu);
 
 		return menu;
 	}
