@@ -598,9 +598,9 @@ namespace AlvoRo
 						// Each successful save raises progress by incrementor, for example from -1
 						// to 2, then to 5.
 						expectedProgress = currentProgress + incrementor;
-						// The raid id is read back from the bytes about to be sent, not from the
-						// live value, so the check covers exactly what is uploaded.
-						int cloudKaput = getLevelFromData(_someBytes);
+						// The raid id is read from the data already stored in the cloud, so a
+						// newer cloud raid is not overwritten.
+						int cloudKaput = getLevelFromData(snapshot.ReadFully());
 						if(cloudKaput <= PlayerProgressManager.Instance.CurrentRaidId)
 						{
 							Debug.Log("Everything is good. Cloud is close to user progress. Updating... expected progress " + expectedProgress);
