@@ -36,6 +36,8 @@ namespace AlvoRo {
 		}
 
 		private void back() {
+			if (IsAnimationActive)
+				return;
 			StartCoroutine(ProcessHideMenu());
 			AndroidInputManager.removeEvent(back);
 		}
