@@ -28,9 +28,8 @@ namespace AlvoRo
             switch (key)
             {
                 case "HealTerminalCost":
-                    // The parsed value column is not applied here; the cost is set to 1 whenever
-                    // the key appears.
-                    HealTerminalDnaCost = 1;
+                    // The cost is taken from the parsed value column.
+                    HealTerminalDnaCost = int.Parse(value);
                     break;
                 default:
                     break;
