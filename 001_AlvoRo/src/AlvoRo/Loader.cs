@@ -624,12 +624,13 @@ namespace AlvoRo {
             if (newMapCard.Id == MapCardType.weapon) {
                 Weapon.WpType weaponType = (Weapon.WpType)Enum.Parse(typeof(Weapon.WpType), newMapCard.Type);
                 var weapon = WeaponsNew.Instance.GetAll().First(w => w.Type == weaponType);
-                // A weapon that is already owned is not added twice, but ammo is still added on
-                // every call.
-                if (!GlobalInventory.Instance.haveWeapon(weapon.Type)) {
+                // A weapon that is already owned is not added twice, and its ammo is added only
+                // with a newly added weapon or on a full replay.
+                bool newWeapon = !GlobalInventory.Instance.haveWeapon(weapon.Type);
+                if (newWeapon) {
                     GlobalInventory.Instance.AddWeapon(weapon.Type);
                 }
-                if (!weapon.EndlessAmmo) {
+                if (!weapon.EndlessAmmo && (newWeapon || allCards)) {
                     GlobalInventory.Instance.AddAmmo(weapon.AmmoType, weapon.AmmoCapacity);
                 }
             }
