@@ -81,6 +81,7 @@ namespace AlvoRo
 		{
 			backButton.onClick.AddListener(OnBackButtonClicked);
 			altBackButton.onClick.AddListener(OnBackButtonClicked);
+			upgradeButton.onClick.AddListener(OnUpgradeButtonClicked);
 
 			SharedPanel.Instance.setVisibleForArsenalButton(true);
 
@@ -171,6 +172,7 @@ namespace AlvoRo
 
 			
 			currentPerk = perk;
+			UpdateUpgradeButton();
 
 			healthPerk.SetBorder(false);
 			armorPerk.SetBorder(false);
