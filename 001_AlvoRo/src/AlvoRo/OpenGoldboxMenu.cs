@@ -143,6 +143,7 @@ namespace AlvoRo
         {
             base.OnDisable();
             dragGoldbox.IsEnabled = false;
+            AndroidInputManager.removeEvent(androidBack);
             
         }
 
@@ -301,7 +302,8 @@ namespace AlvoRo
 
             // Premium status was read for every card above, so all cards of this box share the
             // same premium odds before the counter drops.
-            PlayerProfile.PremuimGoldBoxes--;
+            if (PlayerProfile.PremuimGoldBoxes > 0)
+                PlayerProfile.PremuimGoldBoxes--;
 
             // Sorted so slot order follows the card comparison, not draw order.
             tempCards.Sort(Card.comparison);
