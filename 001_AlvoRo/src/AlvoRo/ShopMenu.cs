@@ -160,7 +160,9 @@ namespace AlvoRo
 
         private void afterStart()
         {
+            backButton.onClick.RemoveListener(OnBackButtonClicked);
             backButton.onClick.AddListener(OnBackButtonClicked);
+            altBackButton.onClick.RemoveListener(OnBackButtonClicked);
             altBackButton.onClick.AddListener(OnBackButtonClicked);
             canvasScaleFactor = canvas.scaleFactor;
             checkSpecialOffers();
