@@ -188,7 +188,7 @@ namespace AlvoRo
 
         /// <summary>
         /// Moves every death time back by the time spent since the last cache call, capped at the
-        /// remaining boost, so respawns come sooner.
+        /// part of it that the boost covered, so respawns come sooner.
         /// </summary>
         public void cacheUpTimeNow()
         {
@@ -196,9 +196,10 @@ namespace AlvoRo
 
             double totalSeconds = totalSpan.TotalSeconds;
 
-            var limitedSpanSeconds = speedTimeLeft;
-            // Example: 300 s since last cache but 120 s of boost left moves deaths back only 120
-            // s.
+            var boostEnd = DateWithTimeSpan(speedUpTimeGlobal, TimeSpan.FromSeconds(boostUpSeconds));
+            var limitedSpanSeconds = speedUpTimeGlobal == DateTime.MinValue ? 0 : (boostEnd - lastSpeedUpCacheTimeGlobal).TotalSeconds;
+            // Example: 300 s since last cache but the boost ended 120 s after it moves deaths back
+            // only 120 s.
             if (totalSeconds > limitedSpanSeconds)
             {
                 totalSeconds = limitedSpanSeconds;
