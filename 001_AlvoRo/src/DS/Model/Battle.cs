@@ -188,7 +188,7 @@ namespace AlvoRo.BusinessLogic
                             m.Freeze(2);
                     break;
                 case Mercenarie.MercType.HellStriker:
-                    foreach (var m in monsters)
+                    foreach (var m in monsters.ToList())
                         if(m.IsAlive)
                             AttackMonster(m.Id, 10, true);
                     break;
@@ -240,6 +240,7 @@ namespace AlvoRo.BusinessLogic
                         monster.OnFreezed -= MonsterFreezed;
 
                         items.Add(corpse, IngameItem.ItType.CreditsMediumPack);
+                        monstersToMutate.Remove(corpse);
                         
                         OnMonsterTurnToMoney(corpse, IngameItem.ItType.CreditsMediumPack);
                         
@@ -659,6 +660,7 @@ namespace AlvoRo.BusinessLogic
             monster.OnFreezed -= MonsterFreezed;
 
             monsterCorpses.Remove(monster.Id);
+            monstersToMutate.Remove(monster.Id);
             // Also removes the id from corpses, so it can no longer be resurrected or mutated.
             monsters.Remove(monster);
 
