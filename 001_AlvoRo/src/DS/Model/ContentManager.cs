@@ -187,6 +187,7 @@ namespace AlvoRo.BusinessLogic
             typicalHalls.Remove(finishId);
             typicalRooms.Remove(finishId);
             singleRooms.Remove(finishId);
+            corridors.Remove(finishId);
 
             content.Add(new Content(finishId, Content.CnType.Finish, string.Empty));
             OnContentAdded(finishId, Content.CnType.Finish, string.Empty);
