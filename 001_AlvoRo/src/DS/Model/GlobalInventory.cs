@@ -226,7 +226,7 @@ namespace DS.Model
 			
 			if (!string.IsNullOrEmpty(data))
 			{
-				var weaponData = AES.Decrypt(data, EncriptionPassword).Split(' ');
+				var weaponData = AES.Decrypt(data, EncriptionPassword).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
 				foreach (var w in weaponData)
 				{
@@ -241,7 +241,7 @@ namespace DS.Model
 
 			if (!string.IsNullOrEmpty(data))
 			{
-				var weaponData = AES.Decrypt(data, EncriptionPassword).Split(' ');
+				var weaponData = AES.Decrypt(data, EncriptionPassword).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
 				foreach (var w in weaponData)
 				{
