@@ -147,6 +147,7 @@ namespace AlvoRo.BusinessLogic
             {
 				// Killing the monster that froze a weapon thaws that weapon.
 				raidData.UnfreezeWeapon(freezedPlayerWeaponId);
+				freezedPlayerWeapon = false;
                 OnFreezePlayerWeapon();
             }
 

@@ -125,11 +125,12 @@ namespace DS.Model
 			if(!IsAlive)
 				OnFreezed(Id, false);
 				
-			// Dying releases the weapon this monster froze. freezedPlayerWeapon is never cleared,
-			// so a monster revived by Ressurect keeps the flag.
+			// Dying releases the weapon this monster froze and clears freezedPlayerWeapon, so a
+			// monster revived by Ressurect can freeze again.
 			if (!IsAlive && data.CanFreezeWeapon && freezedPlayerWeapon)
 			{
 				raidData.UnfreezeWeapon(freezedPlayerWeaponId);
+				freezedPlayerWeapon = false;
 				OnFreezePlayerWeapon();
 			}
 				
@@ -154,6 +155,7 @@ namespace DS.Model
 			if (!IsAlive && data.CanFreezeWeapon && freezedPlayerWeapon)
 			{
 				raidData.UnfreezeWeapon(freezedPlayerWeaponId);
+				freezedPlayerWeapon = false;
 				OnFreezePlayerWeapon();
 			}
 				
