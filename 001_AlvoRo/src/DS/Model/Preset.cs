@@ -86,6 +86,9 @@ namespace AlvoRo.BusinessLogic
 
             Position = new Pair<int, int>(Convert.ToInt32(unparsed[offset++]), Convert.ToInt32(unparsed[offset++]));
 
+            HorizontalJoints = OriginalPreset.HorizontalJoints.Select(joint => joint.Clone()).ToList();
+            VerticalJoints = OriginalPreset.VerticalJoints.Select(joint => joint.Clone()).ToList();
+
             UsedHorizontalJoints = new List<Pair<int, int>>();
             UsedVerticalJoints = new List<Pair<int, int>>();
 
@@ -101,6 +104,10 @@ namespace AlvoRo.BusinessLogic
             {
                 UsedVerticalJoints.Add(new Pair<int, int>(Convert.ToInt32(unparsed[offset++]), Convert.ToInt32(unparsed[offset++])));
             }
+
+            // The used joints are open no more, as in the instance that was saved.
+            HorizontalJoints.RemoveAll(joint => UsedHorizontalJoints.Exists(used => used.X == joint.X && used.Y == joint.Y));
+            VerticalJoints.RemoveAll(joint => UsedVerticalJoints.Exists(used => used.X == joint.X && used.Y == joint.Y));
         }
 
         public int TotalJointsCount
