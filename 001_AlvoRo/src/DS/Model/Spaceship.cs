@@ -102,9 +102,10 @@ namespace DS.Model
             State = SpaceshipState.Normal;
 
             OnExplorationFinished();
-            // Only level and credits are written here, so data3 still holds NeedTakeReward and a
-            // reload restores that state.
+            // Level, credits and the Normal state are all written, so a reload does not restore
+            // the pending reward.
             SaveLevelAndCredits();
+            SaveExploration();
         }
         #endregion
 
