@@ -54,7 +54,7 @@ namespace AlvoRo.Client
                         {
                             yield return null;
                         }
-
+                        this.IsSwiping = false;
                         continue;
                     }
 

@@ -52,6 +52,7 @@ namespace DS.UI
 						{
 							yield return null;
 						}
+						IsSwiping = false;
 						continue;
 					}
 					
