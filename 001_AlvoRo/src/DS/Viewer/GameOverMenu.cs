@@ -16,6 +16,8 @@ namespace DS.Viewer
         [SerializeField] AdsManager adsManager;
         [SerializeField] RateGameMenu rateGameMenu;
 
+        bool isHiding;
+
 
         void Start()
         {
@@ -25,6 +27,7 @@ namespace DS.Viewer
 
         void OnEnable()
         {
+            isHiding = false;
             SoundManager.Instance.GameOver();
         }
 
@@ -50,6 +53,12 @@ namespace DS.Viewer
         /// </summary>
         IEnumerator ProcessHideMenu()
         {
+            if (isHiding)
+            {
+                yield break;
+            }
+            isHiding = true;
+
             nextLevelFade.gameObject.SetActive(true);
             // Starts from fully transparent so the fade-in is visible.
             nextLevelFade.color = new Color(1, 1, 1, 0);
