@@ -43,9 +43,9 @@ namespace Tests
 			{
 				SetEncrypted<GlobalInventory>(p, "GlobalInventory.data1", "1");
 				string[] o = p.Run("click IntroScreen.skipButton", "click MainMenu.shopButton",
-					"drag OpenGoldboxMenu.dragGoldbox 0 -50", "show", "drag OpenGoldboxMenu.dragGoldbox 0 50", "wait 1", "show").Split("menu MainMenu");
+					"drag OpenGoldboxMenu.dragGoldbox 0 -50", "show", "drag OpenGoldboxMenu.dragGoldbox 0 50", "click OpenGoldboxMenu.backButton", "wait 1", "show").Split("menu MainMenu");
 
-				// A short drag (released below y -10) snaps the box back unopened.
+				// A short drag (released below y -10) snaps the box back unopened; back is ignored while a box opens.
 				Assert.Contains("goldboxesCount: 1", o[1]);
 				Assert.Equal(3, Regex.Matches(o[2], @"^extendPref\(Clone\)\.caption: ", RegexOptions.Multiline).Count);
 				Assert.Equal("0", GetEncrypted<GlobalInventory>(p, "GlobalInventory.data1"));

@@ -131,6 +131,8 @@ namespace AlvoRo.Client
 
         void OnGetGoldboxesButtonClicked()
         {
+            if (!canMoveGoldbox)
+                return;
             menuManager.CloseMenu<OpenGoldboxMenu>();
             menuManager.OpenMenu<ShopMenu>();
         }
@@ -352,6 +354,8 @@ namespace AlvoRo.Client
 
         void OnBackButtonClicked()
         {
+            if (!canMoveGoldbox)
+                return;
             menuManager.CloseMenu<OpenGoldboxMenu>();
         }
 

@@ -86,7 +86,7 @@ namespace DS.Viewer
         protected override void OnEnable()
         {
             base.OnEnable();
-            this.dragGoldbox.IsEnabled = true;
+            this.dragGoldbox.IsEnabled = GlobalInventory.Instance.GoldBoxes > 0;
             StartCoroutine(ProcessShowArrows());
         }
 
@@ -98,6 +98,8 @@ namespace DS.Viewer
 
         void OnGetGoldboxesButtonClicked()
         {
+            if (!canMoveGoldbox)
+                return;
             gameObject.gameObject.SetActive(false);
             shopMenu.gameObject.SetActive(true);
         }
@@ -265,6 +267,8 @@ namespace DS.Viewer
 
         void OnBackButtonClicked()
         {
+            if (!canMoveGoldbox)
+                return;
             gameObject.SetActive(false);
         }
 
