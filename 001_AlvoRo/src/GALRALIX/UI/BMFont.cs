@@ -519,7 +519,7 @@ namespace GALRALIX.UI
                 return FontFile.Common.LineHeight;
             }
 
-            FillFontCharList(text, _tempFontCharList, false);
+            FillFontCharList(text, _tempFontCharList, true);
             Vector2 size = GetRenderSizeMultiline(_tempFontCharList, null, extents, lineSpacing);
             _tempFontCharList.Clear();
             return size.y;
@@ -573,8 +573,8 @@ namespace BmFontSerializer
         {
             if(_kernings == null)
             {
-                _kernings = new Dictionary<int, int>(Kernings.Count);
-                foreach(FontKerning kerning in Kernings)
+                _kernings = new Dictionary<int, int>(Kernings != null ? Kernings.Count : 0);
+                foreach(FontKerning kerning in Kernings ?? new List<FontKerning>())
                 {
                     int key = (kerning.First << 16) + kerning.Second;
                     _kernings[key] = kerning.Amount;
