@@ -42,6 +42,7 @@ namespace GALRALIX.Viewer
         private IngameItem.ItType finalItem;
 
         private Tweener shineTweener;
+        private bool isHiding;
 
         public void SetGoldboxChance(int goldbox)
         {
@@ -55,6 +56,7 @@ namespace GALRALIX.Viewer
 
         private void OnEnable()
         {
+            isHiding = false;
             SoundManager.Instance.LevelComplete();
             StartCoroutine(ProcessShowMenu());
         }
@@ -66,7 +68,7 @@ namespace GALRALIX.Viewer
 
         private void Update()
         {
-            if (Input.GetKeyDown(KeyCode.Escape))
+            if (Input.GetKeyDown(KeyCode.Escape) && buttonGroup.gameObject.activeSelf)
             {
                 StartCoroutine(ProcessHideMenu());
             }
@@ -118,6 +120,11 @@ namespace GALRALIX.Viewer
         /// </summary>
         private IEnumerator ProcessHideMenu()
         {
+            if (isHiding)
+            {
+                yield break;
+            }
+            isHiding = true;
             nextLevelFade.gameObject.SetActive(true);
             nextLevelFade.color = new Color(1, 1, 1, 0);
             Tweener fadeTween = nextLevelFade.DOFade(1f, 0.35f);
