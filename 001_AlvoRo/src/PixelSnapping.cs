@@ -6,7 +6,7 @@ public class PixelSnapping : MonoBehaviour
     /// <summary>
     /// Integer division happens first. Widths under 1280 give 1, and 1280 to 1919 give 2.
     /// </summary>
-    int pixelsPerUnit = Mathf.Max(1, Mathf.RoundToInt((float)(Screen.width / 640)));
+    int pixelsPerUnit = 1;
 
     // Use this for initialization
     void Start()
@@ -25,6 +25,7 @@ public class PixelSnapping : MonoBehaviour
     /// </summary>
     void LateUpdate()
     {
+        pixelsPerUnit = Mathf.Max(1, Mathf.RoundToInt((float)(Screen.width / 640)));
         Vector2 pos = parent.anchoredPosition;
         pos.x = Mathf.Round(pos.x / pixelsPerUnit) * pixelsPerUnit;
         pos.y = Mathf.Round(pos.y / pixelsPerUnit) * pixelsPerUnit;
