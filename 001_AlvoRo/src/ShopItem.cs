@@ -6,6 +6,7 @@ using AlvoRo;
 using DG.Tweening;
 using UnityEngine.EventSystems;
 using System;
+using System.Text.RegularExpressions;
 
 public class ShopItem : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
 {
@@ -161,16 +162,12 @@ public class ShopItem : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     /// <summary>
     /// Drops zero fractions and wraps characters in Unity rich-text size tags. Digits are large and
     /// bold, other characters smaller. A spacer goes before the first digit and before the first
-    /// non-digit that is not a separator. For example, "99.00 RUB" becomes 99 and "руб". Note that
-    /// ",0" also strips inside values like "1,05".
+    /// non-digit that is not a separator. For example, "99.00 RUB" becomes 99 and "руб". Values
+    /// like "1,05" or "1,000" keep all their digits.
     /// </summary>
     public static string formatPrice(string text)
     {
-        text = text.Replace(",00", string.Empty);
-        text = text.Replace(",0", string.Empty);
-
-        text = text.Replace(".00", string.Empty);
-        text = text.Replace(".0", string.Empty);
+        text = Regex.Replace(text, @"[,.]0{1,2}(?!\d)", string.Empty);
 
         text = text.Replace("RUB", "руб");
 
