@@ -220,7 +220,7 @@ namespace TalriNix.SDK {
 			if (scoresp != null && scoresp.Length > friendQnt)
 				friendQnt = scoresp.Length;
 
-			Debug.Log ("namesp.Length = " + namesp.Length);
+			Debug.Log ("namesp.Length = " + (namesp != null ? namesp.Length : 0));
 			SNUser[] friends = new SNUser[friendQnt];
 			for (int i = 0; i < friends.Length; i++) {
 				if (namesp != null && namesp.Length > i) {
@@ -430,12 +430,12 @@ namespace TalriNix.SDK {
 			sco = scoresString.Split(new char[]{'`'}, StringSplitOptions.RemoveEmptyEntries);
 
 			for (int i = 0; i < count; ++i){
-				result_scores[i].Name = name[i];
+				result_scores[i].Name = i < name.Length ? name[i] : "";
 				result_scores[i].Position = pos[i];
-				result_scores[i].Score = sco[i];
+				result_scores[i].Score = i < sco.Length ? sco[i] : "";
 				result_scores[i].User = false;
 			}
-			result_scores[own].User = true;
+			if (own >= 0 && own < count) result_scores[own].User = true;
 			on_get_scores(result, result_scores);
 		}
 
@@ -495,7 +495,7 @@ namespace TalriNix.SDK {
 			IntPtrReader reader = new IntPtrReader (ptr);
 			byte[] data = reader.readInt8Array ();
 			Debug.Log ("[SYNCH] Data from server length : " + data.Length);
-			if (synch_compare_(data)) {
+			if (synch_compare_ != null && synch_compare_(data)) {
 				Natives.profileSaveToServer ();
 			}
 		}
