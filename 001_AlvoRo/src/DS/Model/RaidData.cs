@@ -44,7 +44,7 @@ namespace DS.Model
                     // The last endless weapon seen wins; it is only a fallback when no
                     // limited-ammo weapon exists.
                     currentEndlessWpId = CurrentWeapons.IndexOf(currentWp);
-                }else if (currentWpId == -1)
+                }else if (currentWpId == -1 && ammo > 0)
                 {
                     currentWpId = CurrentWeapons.IndexOf(currentWp);
                 }
@@ -54,7 +54,7 @@ namespace DS.Model
                 CurrentAmmo.Add(ammo >= currentWp.AmmoCapacity ? currentWp.AmmoCapacity : ammo);
             }
 
-            // Prefers the first weapon with limited ammo; with no weapons at all this passes -1.
+            // Prefers the first limited weapon that has ammo; with no weapons at all this passes -1.
             CurrentAvatar.ChangeWeapon(currentWpId != -1 ? currentWpId : currentEndlessWpId);
         }
 
