@@ -1,6 +1,6 @@
-// The main-menu jobs beside the mercenaries: opening goldboxes (J20), the shop (J21), the spaceship upgrade and
-// expedition (J22, J23), quests (J24), local notifications (J27), ads pacing (J28), the exit menu (J29), the hidden
-// debug menu (J30) and achievements (J31). Each test plays a player who has passed the tutorial raid, through the host.
+// The main-menu jobs beside the mercenaries: opening goldboxes, the shop, the spaceship upgrade and expedition, quests,
+// local notifications, ads pacing, the exit menu, the hidden debug menu and achievements. Each test plays a player who
+// has passed the tutorial raid, through the host.
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;

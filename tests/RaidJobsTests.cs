@@ -1,7 +1,7 @@
-// The raid jobs, each reached from the program's start as a player would: the tutorial raid (J2), choosing a raid
-// (J8), the world map (J11), loading and the map event (J12), exploring rooms (J13), the terminals (J14), battle (J15),
-// reload and second life by video (J16, J17), level complete (J18) and game over (J19). Seeds fix the maps and rolls:
-// the expected rooms, shots and rewards below are the ones that the seed makes.
+// The raid jobs, each reached from the program's start as a player would: the tutorial raid, choosing a raid, the world
+// map, loading and the map event, exploring rooms, the terminals, battle, reload and second life by video, level
+// complete and game over. Seeds fix the maps and rolls: the expected rooms, shots and rewards below are the ones that
+// the seed makes.
 using System;
 using System.Linq;
 using AlvoRo;
