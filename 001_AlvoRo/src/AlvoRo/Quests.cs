@@ -230,14 +230,14 @@ namespace AlvoRo
         public void ParseLine(string[] parsed, string currentHeader)
         {
             var type = (Quest.QtType) Enum.Parse(typeof (Quest.QtType), parsed[0]);
-            int minProgress = Convert.ToInt32(parsed[1]);
-            int maxProgress = Convert.ToInt32(parsed[2]);
-            int dropChance = Convert.ToInt32(parsed[3]);
+            int dropChance = Convert.ToInt32(parsed[1]);
+            int minProgress = Convert.ToInt32(parsed[2]);
+            int maxProgress = Convert.ToInt32(parsed[3]);
             int reward = Convert.ToInt32(parsed[4]);
             int goldboxRewardChance = Convert.ToInt32(parsed[5]);
 
             // Dictionary.Add throws on a repeated quest type in the table.
-            questInfo.Add(type, new QuestInfo(minProgress, maxProgress, dropChance, reward, goldboxRewardChance));
+            questInfo.Add(type, new QuestInfo(dropChance, minProgress, maxProgress, reward, goldboxRewardChance));
         }
 
         /// <summary>

@@ -185,13 +185,13 @@ private void Load(int questId)
 public void ParseLine(string[] parsed, string currentHeader)
 {
     var type = (Quest.QtType)System.Enum.Parse(typeof(Quest.QtType), parsed[0]);
-    var minProgress = System.Convert.ToInt32(parsed[1]);
-    var maxProgress = System.Convert.ToInt32(parsed[2]);
-    var chanceToGainGoldbox = System.Convert.ToInt32(parsed[3]);
+    var dropChance = System.Convert.ToInt32(parsed[1]);
+    var minProgress = System.Convert.ToInt32(parsed[2]);
+    var maxProgress = System.Convert.ToInt32(parsed[3]);
     var rewardPerProgress = System.Convert.ToInt32(parsed[4]);
-    var dropChanceStr = System.Convert.ToInt32(parsed[5]);
+    var chanceToGainGoldbox = System.Convert.ToInt32(parsed[5]);
 
-    questInfo.Add(type, new QuestInfo(minProgress, maxProgress, chanceToGainGoldbox, rewardPerProgress, dropChanceStr));
+    questInfo.Add(type, new QuestInfo(dropChance, minProgress, maxProgress, rewardPerProgress, chanceToGainGoldbox));
 }
 
 private Quest GenerateQuest()
