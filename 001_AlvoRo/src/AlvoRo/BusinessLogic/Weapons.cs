@@ -63,23 +63,23 @@ namespace AlvoRo.BusinessLogic
 
 		public void ParseLine(string[] parsed, string currentHeader)
 		{
-			// Columns are fixed by position: type, ammo type, cover type, total ammo, magazine,
-			// burst, sell price, hit force multiplier, experience. An unknown enum name or a
+			// Columns are fixed by position: type, ammo type, cover type, damage, ammo capacity,
+			// miss chance, crit chance, crit modifier, sell price. An unknown enum name or a
 			// non-numeric cell throws here.
 			Weapon.WpType type = (Weapon.WpType)System.Enum.Parse(typeof(Weapon.WpType), parsed[0]);
             IngameItem.AmmoType ammoType = (IngameItem.AmmoType)System.Enum.Parse(typeof(IngameItem.AmmoType), parsed[1]);
             Weapon.CoverType coverType = (Weapon.CoverType)System.Enum.Parse(typeof(Weapon.CoverType), parsed[2]);
-            int ammoTotal = System.Convert.ToInt32(parsed[3]);
-            int ammoMagazin = System.Convert.ToInt32(parsed[4]);
-            int ammoBurst = System.Convert.ToInt32(parsed[5]);
-            int sellPrice = System.Convert.ToInt32(parsed[6]);
+            int damage = System.Convert.ToInt32(parsed[3]);
+            int ammoCapacity = System.Convert.ToInt32(parsed[4]);
+            int missChance = System.Convert.ToInt32(parsed[5]);
+            int critChance = System.Convert.ToInt32(parsed[6]);
             // Commas become dots so that a value written as "1,5" still reads as 1.5, at least
             // when the current culture uses a dot as its decimal separator.
-            float hitForceMultiplier = System.Convert.ToSingle(parsed[7].Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
-            int experience = System.Convert.ToInt32(parsed[8]);
+            float critModifier = System.Convert.ToSingle(parsed[7].Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+            int sellPrice = System.Convert.ToInt32(parsed[8]);
 
             Weapon weapon = new Weapon(type, ammoType, coverType, 
-                ammoTotal, ammoMagazin, ammoBurst, sellPrice, hitForceMultiplier, experience);
+                damage, ammoCapacity, missChance, critChance, critModifier, sellPrice);
 
             // If the table holds more than one CyborgChaingun row, the last one wins here, while
             // Get and GetPriceByType would then throw.
