@@ -174,22 +174,15 @@ public class FyberExample : MonoBehaviour
         switch(result.AdFormat)
         {
             case AdFormat.INTERSTITIAL:
-                // Only AD_NOT_AVAILABLE asks for a new ad; after other results the field stays
-                // null until a later AdAvailable.
-                if (result.Status == AdStatus.AD_NOT_AVAILABLE)
-                {
-                    RequestAd();
-                }
+                // Every result asks for a new ad, which a later AdAvailable hands to the button.
+                RequestAd();
 
                 Debug.Log("interstitial closed with result: " + result.Status  + "and message: " + result.Message);
 
                 break;
 
             case AdFormat.REWARDED_VIDEO:
-                if (result.Status == AdStatus.AD_NOT_AVAILABLE)
-                {
-                    RequestVideoAd();
-                }
+                RequestVideoAd();
 
                 Debug.Log("rewarded video closed with result: " + result.Status + "and message: " + result.Message);
                 break;
