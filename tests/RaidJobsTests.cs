@@ -3,6 +3,8 @@
 // complete and game over. Seeds fix the maps and rolls: the expected rooms, shots and rewards below are the ones that
 // the seed makes.
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using AlvoRo;
 using AlvoRo.BusinessLogic;
@@ -282,6 +284,29 @@ namespace Tests
 				Assert.Contains("fxText: 2", shows[11]);
 				Assert.DoesNotContain("exception:", output);
 			}
+		}
+
+		// No monster of the shipped config buffs its allies, so this battle rule runs in-process on monsters joined as
+		// Battle joins them: a living buffer adds 3 to each ally's hit, a killed one nothing.
+		[Fact]
+		public void ADamageBufferBuffsItsAlliesOnlyWhileAlive()
+		{
+			UnityEngine.PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "alvoro-prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+			Singleton<DifficultyManager>.Instance.Init();
+			Singleton<DifficultyManager>.Instance.ParseLine(new[] { "9999", "100", "100" }, "#difficultycurve");
+			Singleton<Monsters>.Instance.Init();
+			Singleton<Monsters>.Instance.ParseLine(new[] { "Ghoul", "20", "4", "0", "30", "none" }, "#monsters");
+			Singleton<Monsters>.Instance.ParseLine(new[] { "GhoulDamageBuffer", "20", "4", "0", "30", "AllyDamageBuffer" }, "#monsters");
+			List<MonsterAvatar> monsters = new List<MonsterAvatar>
+			{
+				new MonsterAvatar(1, Monster.MnType.Ghoul, null), new MonsterAvatar(2, Monster.MnType.GhoulDamageBuffer, null),
+			};
+			monsters.ForEach(m => m.Init(null, monsters));
+
+			Assert.Equal(7, monsters[0].Damage);
+			monsters[1].Attacked(20);
+			Assert.Equal(4, monsters[0].Damage);
+			File.Delete(UnityEngine.PlayerPrefs.FilePath);
 		}
 
 		[Fact]

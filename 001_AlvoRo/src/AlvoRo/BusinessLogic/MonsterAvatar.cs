@@ -371,11 +371,10 @@ namespace AlvoRo.BusinessLogic
         private int GetAlliesDamageBuff()
         {
             int result = 0;
-            // Counts every other monster in the list. GetActualDamageBuff does not check whether
-            // that monster is alive.
+            // Counts every other living monster in the list; a dead buffer buffs no one.
             foreach (var ally in allies)
             {
-                if (ally != this)
+                if (ally != this && ally.IsAlive)
                 {
                     result += ally.GetActualDamageBuff();
                 }

@@ -383,7 +383,7 @@ namespace DS.Model
 			
 			foreach (var ally in this.allies)
 			{
-				if(ally != this)
+				if(ally != this && ally.IsAlive)
 					damage += ally.GetActualDamageBuff();
 			}
 
