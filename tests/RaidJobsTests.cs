@@ -4,7 +4,6 @@
 // the seed makes.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using AlvoRo;
 using AlvoRo.BusinessLogic;
@@ -291,22 +290,24 @@ namespace Tests
 		[Fact]
 		public void ADamageBufferBuffsItsAlliesOnlyWhileAlive()
 		{
-			UnityEngine.PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "alvoro-prefs-" + Guid.NewGuid().ToString("N") + ".txt");
-			Singleton<DifficultyManager>.Instance.Init();
-			Singleton<DifficultyManager>.Instance.ParseLine(new[] { "9999", "100", "100" }, "#difficultycurve");
-			Singleton<Monsters>.Instance.Init();
-			Singleton<Monsters>.Instance.ParseLine(new[] { "Ghoul", "20", "4", "0", "30", "none" }, "#monsters");
-			Singleton<Monsters>.Instance.ParseLine(new[] { "GhoulDamageBuffer", "20", "4", "0", "30", "AllyDamageBuffer" }, "#monsters");
-			List<MonsterAvatar> monsters = new List<MonsterAvatar>
+			using (HostRun player = new HostRun())
 			{
-				new MonsterAvatar(1, Monster.MnType.Ghoul, null), new MonsterAvatar(2, Monster.MnType.GhoulDamageBuffer, null),
-			};
-			monsters.ForEach(m => m.Init(null, monsters));
+				UnityEngine.PlayerPrefs.FilePath = player.Prefs;
+				Singleton<DifficultyManager>.Instance.Init();
+				Singleton<DifficultyManager>.Instance.ParseLine(new[] { "9999", "100", "100" }, "#difficultycurve");
+				Singleton<Monsters>.Instance.Init();
+				Singleton<Monsters>.Instance.ParseLine(new[] { "Ghoul", "20", "4", "0", "30", "none" }, "#monsters");
+				Singleton<Monsters>.Instance.ParseLine(new[] { "GhoulDamageBuffer", "20", "4", "0", "30", "AllyDamageBuffer" }, "#monsters");
+				List<MonsterAvatar> monsters = new List<MonsterAvatar>
+				{
+					new MonsterAvatar(1, Monster.MnType.Ghoul, null), new MonsterAvatar(2, Monster.MnType.GhoulDamageBuffer, null),
+				};
+				monsters.ForEach(m => m.Init(null, monsters));
 
-			Assert.Equal(7, monsters[0].Damage);
-			monsters[1].Attacked(20);
-			Assert.Equal(4, monsters[0].Damage);
-			File.Delete(UnityEngine.PlayerPrefs.FilePath);
+				Assert.Equal(7, monsters[0].Damage);
+				monsters[1].Attacked(20);
+				Assert.Equal(4, monsters[0].Damage);
+			}
 		}
 
 		[Fact]
